@@ -1,0 +1,11 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Zaltavan.School.Ages
+{
+    public class AgeCreateDto
+    {
+        [Required]
+        public string Name { get; set; }
+        public int Value { get; set; }
+    }
+}

@@ -1,0 +1,26 @@
+using Microsoft.EntityFrameworkCore;
+using Volo.Abp.EntityFrameworkCore;
+using Volo.Abp.Identity;
+using Zaltavan.School.Ages;
+using Zaltavan.School.SchoolGrades;
+
+namespace Zaltavan.School.EntityFrameworkCore;
+
+public class SchoolDbContext : AbpDbContext<SchoolDbContext>
+{
+    public DbSet<IdentityUser> Users { get; set; }
+    public DbSet<Age> Ages { get; set; }
+    public DbSet<SchoolGrade> SchoolGrades { get; set; }
+
+    public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
+    {
+    }
+
+    protected override void OnModelCreating(ModelBuilder builder)
+    {
+        base.OnModelCreating(builder);
+
+        builder.Entity<Age>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<SchoolGrade>(b => b.Property(x => x.Name).IsRequired());
+    }
+}

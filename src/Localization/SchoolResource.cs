@@ -1,0 +1,5 @@
+namespace Zaltavan.School.Localization;
+
+public class SchoolResource
+{
+}

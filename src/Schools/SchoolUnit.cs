@@ -1,0 +1,18 @@
+using System;
+using Volo.Abp.Domain.Entities;
+using Volo.Abp.MultiTenancy;
+
+namespace Zaltavan.School.Schools;
+
+public class SchoolUnit : FullAuditedAggregateRoot<Guid>, IMultiTenant
+{
+    public virtual Guid? TenantId { get; set; }
+
+    public virtual string Name { get; set; }
+
+    public virtual string FullName { get; set; }
+
+    public virtual string Description { get; set; }
+
+    public virtual int DisplayOrder { get; set; }
+}

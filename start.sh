@@ -1,0 +1,12 @@
+#!/usr/bin/env bash
+# Starts the service on http://localhost:5000 (brings up PostgreSQL first). "bash start.sh db" only brings up the database.
+set -euo pipefail
+cd "$(dirname "$0")"
+if ! command -v pg_ctlcluster >/dev/null; then
+  apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y postgresql
+fi
+pg_lsclusters -h | grep -q online || service postgresql start
+until pg_isready -q -h localhost; do sleep 1; done
+su postgres -c "psql -q -c \"ALTER USER postgres PASSWORD 'postgres'\""
+[ "${1:-}" = db ] && exit 0
+exec dotnet run --project host --urls http://localhost:5000
