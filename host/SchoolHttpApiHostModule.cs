@@ -22,6 +22,7 @@ public class SchoolHttpApiHostModule : AbpModule
         AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
         var configuration = context.Services.GetConfiguration();
         context.Services.AddAbpDbContext<SchoolDbContext>(options => options.UseNpgsql(configuration.GetConnectionString("Default")));
+        context.Services.AddCmsKitTagRepositories<SchoolDbContext>();
     }
 
     public override async Task OnApplicationInitializationAsync(ApplicationInitializationContext context)

@@ -1,6 +1,9 @@
 using AutoMapper;
+using Volo.CmsKit.Tags;
 using Zaltavan.School.Ages;
+using Zaltavan.School.Attachments;
 using Zaltavan.School.SchoolGrades;
+using Zaltavan.School.Tags;
 
 namespace Zaltavan.School;
 
@@ -10,5 +13,8 @@ public class SchoolApplicationAutoMapperProfile : Profile
     {
         CreateMap<Age, AgeDto>();
         CreateMap<SchoolGrade, SchoolGradeDto>();
+        CreateMap<Attachment, AttachmentDto>();
+        CreateMap<Attachment, AttachmentExcelDto>();
+        CreateMap<Tag, TagDto>();
     }
 }

@@ -268,6 +268,11 @@ namespace Microsoft.Extensions.DependencyInjection
                          .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>)))
             {
                 var entityType = property.PropertyType.GenericTypeArguments[0];
+                if (!typeof(Entity<Guid>).IsAssignableFrom(entityType))
+                {
+                    continue;
+                }
+
                 services.TryAddTransient(typeof(IRepository<,>).MakeGenericType(entityType, typeof(Guid)),
                     typeof(Volo.Abp.Domain.Repositories.EntityFrameworkCore.EfCoreRepository<,,>).MakeGenericType(typeof(TDbContext), entityType, typeof(Guid)));
             }
