@@ -1,6 +1,11 @@
 using AutoMapper;
 using Zaltavan.School.Ages;
+using Zaltavan.School.Contacts;
+using Zaltavan.School.Follows;
+using Zaltavan.School.Referrals;
+using Zaltavan.School.Salaries;
 using Zaltavan.School.SchoolGrades;
+using Zaltavan.School.Staffs;
 
 namespace Zaltavan.School;
 
@@ -10,5 +15,23 @@ public class SchoolApplicationAutoMapperProfile : Profile
     {
         CreateMap<Age, AgeDto>();
         CreateMap<SchoolGrade, SchoolGradeDto>();
+        CreateMap<ContactWay, ContactWayDto>();
+        CreateMap<ContactWayCreateDto, ContactWay>();
+        CreateMap<ContactWayUpdateDto, ContactWay>();
+        CreateMap<FollowStatus, FollowStatusDto>();
+        CreateMap<FollowStatusCreateDto, FollowStatus>();
+        CreateMap<FollowStatusUpdateDto, FollowStatus>();
+        CreateMap<FollowUpWay, FollowUpWayDto>();
+        CreateMap<FollowUpWayCreateDto, FollowUpWay>();
+        CreateMap<FollowUpWayUpdateDto, FollowUpWay>();
+        CreateMap<ReferralCategory, ReferralCategoryDto>();
+        CreateMap<ReferralCategoryCreateDto, ReferralCategory>();
+        CreateMap<ReferralCategoryUpdateDto, ReferralCategory>();
+        CreateMap<Job, JobDto>();
+        CreateMap<JobCreateDto, Job>();
+        CreateMap<JobUpdateDto, Job>();
+        CreateMap<PayUnitCategory, PayUnitCategoryDto>();
+        CreateMap<PayUnitCategoryCreateDto, PayUnitCategory>();
+        CreateMap<PayUnitCategoryUpdateDto, PayUnitCategory>();
     }
 }

@@ -2,7 +2,12 @@ using Microsoft.EntityFrameworkCore;
 using Volo.Abp.EntityFrameworkCore;
 using Volo.Abp.Identity;
 using Zaltavan.School.Ages;
+using Zaltavan.School.Contacts;
+using Zaltavan.School.Follows;
+using Zaltavan.School.Referrals;
+using Zaltavan.School.Salaries;
 using Zaltavan.School.SchoolGrades;
+using Zaltavan.School.Staffs;
 
 namespace Zaltavan.School.EntityFrameworkCore;
 
@@ -11,6 +16,12 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<IdentityUser> Users { get; set; }
     public DbSet<Age> Ages { get; set; }
     public DbSet<SchoolGrade> SchoolGrades { get; set; }
+    public DbSet<ContactWay> ContactWays { get; set; }
+    public DbSet<FollowStatus> FollowStatuses { get; set; }
+    public DbSet<FollowUpWay> FollowUpWays { get; set; }
+    public DbSet<ReferralCategory> ReferralCategories { get; set; }
+    public DbSet<Job> Jobs { get; set; }
+    public DbSet<PayUnitCategory> PayUnitCategories { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
     {
@@ -22,5 +33,11 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
 
         builder.Entity<Age>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<SchoolGrade>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<ContactWay>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<FollowStatus>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<FollowUpWay>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<ReferralCategory>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<Job>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<PayUnitCategory>(b => b.Property(x => x.Name).IsRequired());
     }
 }

@@ -1,0 +1,11 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Zaltavan.School.Follows;
+
+public class FollowStatusCreateDto
+{
+    [Required]
+    public string Name { get; set; }
+    public bool IsPreSelected { get; set; }
+    public int DisplayOrder { get; set; }
+}

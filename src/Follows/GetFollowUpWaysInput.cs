@@ -1,0 +1,12 @@
+using Volo.Abp.Application.Dtos;
+
+namespace Zaltavan.School.Follows;
+
+public class GetFollowUpWaysInput : PagedAndSortedResultRequestDto
+{
+    public string FilterText { get; set; }
+    public string Name { get; set; }
+    public string Description { get; set; }
+    public int? DisplayOrderMin { get; set; }
+    public int? DisplayOrderMax { get; set; }
+}

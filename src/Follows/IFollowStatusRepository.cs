@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Volo.Abp.Domain.Repositories;
+
+namespace Zaltavan.School.Follows;
+
+public interface IFollowStatusRepository : IRepository<FollowStatus, Guid>
+{
+    Task<List<FollowStatus>> GetListAsync(string filterText = null, string name = null, bool? isPreSelected = null, int? displayOrderMin = null, int? displayOrderMax = null,
+        string sorting = null, int maxResultCount = int.MaxValue, int skipCount = 0);
+
+    Task<long> GetCountAsync(string filterText = null, string name = null, bool? isPreSelected = null, int? displayOrderMin = null, int? displayOrderMax = null);
+}

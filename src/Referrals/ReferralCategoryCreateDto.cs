@@ -1,0 +1,16 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Zaltavan.School.Referrals;
+
+public class ReferralCategoryCreateDto
+{
+    [Required]
+    public string Name { get; set; }
+    public string Alias { get; set; }
+    public string DisplayName { get; set; }
+    public string Code { get; set; }
+    public string Description { get; set; }
+    public ReferralType ReferralType { get; set; }
+    public bool IsActive { get; set; }
+    public int DisplayOrder { get; set; }
+}

@@ -1,0 +1,5 @@
+namespace Zaltavan.School.Referrals;
+
+public enum ReferralType
+{
+}
