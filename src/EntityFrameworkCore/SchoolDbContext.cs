@@ -5,18 +5,30 @@ using Volo.CmsKit.EntityFrameworkCore;
 using Volo.CmsKit.Tags;
 using Zaltavan.School.Ages;
 using Zaltavan.School.Attachments;
+using Zaltavan.School.Contacts;
+using Zaltavan.School.Follows;
+using Zaltavan.School.Referrals;
+using Zaltavan.School.Salaries;
 using Zaltavan.School.SchoolGrades;
+using Zaltavan.School.Staffs;
 
 namespace Zaltavan.School.EntityFrameworkCore;
 
 public class SchoolDbContext : AbpDbContext<SchoolDbContext>
 {
     public DbSet<IdentityUser> Users { get; set; }
+    public DbSet<EasyAbp.FileManagement.Files.File> Files { get; set; }
     public DbSet<Age> Ages { get; set; }
     public DbSet<SchoolGrade> SchoolGrades { get; set; }
     public DbSet<Attachment> Attachments { get; set; }
     public DbSet<Tag> Tags { get; set; }
     public DbSet<EntityTag> EntityTags { get; set; }
+    public DbSet<ContactWay> ContactWays { get; set; }
+    public DbSet<FollowStatus> FollowStatuses { get; set; }
+    public DbSet<FollowUpWay> FollowUpWays { get; set; }
+    public DbSet<ReferralCategory> ReferralCategories { get; set; }
+    public DbSet<Job> Jobs { get; set; }
+    public DbSet<PayUnitCategory> PayUnitCategories { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
     {
@@ -34,5 +46,11 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
             b.Property(x => x.Name).IsRequired();
             b.Property(x => x.EntityType).IsRequired();
         });
+        builder.Entity<ContactWay>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<FollowStatus>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<FollowUpWay>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<ReferralCategory>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<Job>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<PayUnitCategory>(b => b.Property(x => x.Name).IsRequired());
     }
 }
