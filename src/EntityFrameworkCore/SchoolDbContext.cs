@@ -11,6 +11,7 @@ using Zaltavan.School.Referrals;
 using Zaltavan.School.Salaries;
 using Zaltavan.School.SchoolGrades;
 using Zaltavan.School.Staffs;
+using Zaltavan.School.Students;
 
 namespace Zaltavan.School.EntityFrameworkCore;
 
@@ -19,6 +20,7 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<IdentityUser> Users { get; set; }
     public DbSet<EasyAbp.FileManagement.Files.File> Files { get; set; }
     public DbSet<Age> Ages { get; set; }
+    public DbSet<Student> Students { get; set; }
     public DbSet<SchoolGrade> SchoolGrades { get; set; }
     public DbSet<Attachment> Attachments { get; set; }
     public DbSet<Tag> Tags { get; set; }

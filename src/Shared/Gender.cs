@@ -1,0 +1,8 @@
+namespace Zaltavan.School.Shared
+{
+    public enum Gender
+    {
+        Male,
+        Female
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zaltavan.School.Students
+{
+    public enum StudentStatus
+    {
+        InSchool,
+        OnCampus,
+        UnCheckOut
+    }
+}
