@@ -1,0 +1,16 @@
+using System;
+using Volo.Abp.Application.Dtos;
+
+namespace Zaltavan.School.Buildings
+{
+    public class BuildingDto : EntityDto<Guid>
+    {
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public int Storey { get; set; }
+        public string Location { get; set; }
+        public string State { get; set; }
+        public string UsageType { get; set; }
+        public Guid? OUId { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using Volo.Abp.Domain.Entities;
+using Volo.Abp.MultiTenancy;
+
+namespace Zaltavan.School.Classes
+{
+    public class Class : FullAuditedAggregateRoot<Guid>, IMultiTenant
+    {
+        public virtual Guid? TenantId { get; set; }
+
+        public virtual string Name { get; set; }
+
+        public virtual string Code { get; set; }
+
+        public virtual string DisplayName { get; set; }
+
+        public virtual string Description { get; set; }
+
+        public virtual bool IsActive { get; set; }
+
+        public virtual int DisplayOrder { get; set; }
+
+        public virtual Guid? ClassCategoryId { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Volo.Abp.Application.Dtos;
+
+namespace Zaltavan.School.Classes
+{
+    public class ClassDto : EntityDto<Guid>
+    {
+        public string Name { get; set; }
+        public string Code { get; set; }
+        public string DisplayName { get; set; }
+        public string Description { get; set; }
+        public bool IsActive { get; set; }
+        public int DisplayOrder { get; set; }
+        public Guid? ClassCategoryId { get; set; }
+    }
+}

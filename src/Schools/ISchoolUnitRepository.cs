@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Volo.Abp.Domain.Repositories;
+
+namespace Zaltavan.School.Schools;
+
+public interface ISchoolUnitRepository : IRepository<SchoolUnit, Guid>
+{
+    Task<List<SchoolUnit>> GetListAsync(string filterText = null, string name = null, string fullName = null, string description = null,
+        int? displayOrderMin = null, int? displayOrderMax = null, string sorting = null, int maxResultCount = int.MaxValue, int skipCount = 0);
+
+    Task<long> GetCountAsync(string filterText = null, string name = null, string fullName = null, string description = null,
+        int? displayOrderMin = null, int? displayOrderMax = null);
+}

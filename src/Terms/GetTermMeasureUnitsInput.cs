@@ -1,0 +1,13 @@
+using Volo.Abp.Application.Dtos;
+
+namespace Zaltavan.School.Terms;
+
+public class GetTermMeasureUnitsInput : PagedAndSortedResultRequestDto
+{
+    public string FilterText { get; set; }
+    public string Name { get; set; }
+    public string DisplayName { get; set; }
+    public string Description { get; set; }
+    public int? DisplayOrderMin { get; set; }
+    public int? DisplayOrderMax { get; set; }
+}

@@ -1,0 +1,16 @@
+using System;
+using Volo.Abp.Application.Dtos;
+
+namespace Zaltavan.School.Terms;
+
+public class TermDto : EntityDto<Guid>
+{
+    public string Name { get; set; }
+    public string DisplayName { get; set; }
+    public string Description { get; set; }
+    public string Code { get; set; }
+    public int Period { get; set; }
+    public string TermType { get; set; }
+    public int DisplayOrder { get; set; }
+    public Guid? TermMeasureUnitId { get; set; }
+}
