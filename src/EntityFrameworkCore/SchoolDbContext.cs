@@ -12,6 +12,11 @@ using Zaltavan.School.Salaries;
 using Zaltavan.School.SchoolGrades;
 using Zaltavan.School.Staffs;
 using Zaltavan.School.Students;
+using Zaltavan.School.Buildings;
+using Zaltavan.School.Classes;
+using Zaltavan.School.Grades;
+using Zaltavan.School.Schools;
+using Zaltavan.School.Terms;
 
 namespace Zaltavan.School.EntityFrameworkCore;
 
@@ -31,6 +36,13 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<ReferralCategory> ReferralCategories { get; set; }
     public DbSet<Job> Jobs { get; set; }
     public DbSet<PayUnitCategory> PayUnitCategories { get; set; }
+    public DbSet<Grade> Grades { get; set; }
+    public DbSet<TermMeasureUnit> TermMeasureUnits { get; set; }
+    public DbSet<Term> Terms { get; set; }
+    public DbSet<SchoolUnit> SchoolUnits { get; set; }
+    public DbSet<ClassCategory> ClassCategories { get; set; }
+    public DbSet<Class> Classes { get; set; }
+    public DbSet<Building> Buildings { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
     {
@@ -54,5 +66,12 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
         builder.Entity<ReferralCategory>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<Job>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<PayUnitCategory>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<Grade>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<TermMeasureUnit>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<Term>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<SchoolUnit>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<ClassCategory>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<Class>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<Building>(b => b.Property(x => x.Name).IsRequired());
     }
 }
