@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts the service on http://localhost:5000 (brings up PostgreSQL first). "bash start.sh db" only brings up the database.
+# Starts the SenseLink stand-in on http://localhost:5100 and the service on http://localhost:5000 (brings up PostgreSQL first). "bash start.sh db" only brings up the database.
 set -euo pipefail
 cd "$(dirname "$0")"
 if ! command -v pg_ctlcluster >/dev/null; then
@@ -9,4 +9,7 @@ pg_lsclusters -h | grep -q online || service postgresql start
 until pg_isready -q -h localhost; do sleep 1; done
 su postgres -c "psql -q -c \"ALTER USER postgres PASSWORD 'postgres'\""
 [ "${1:-}" = db ] && exit 0
-exec dotnet run --project host --urls http://localhost:5000
+dotnet run --project stubs/SenseLink --urls http://localhost:5100 &
+stub=$!
+trap 'kill $stub' EXIT
+dotnet run --project host --urls http://localhost:5000

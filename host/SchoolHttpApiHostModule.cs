@@ -22,6 +22,11 @@ public class SchoolHttpApiHostModule : AbpModule
         AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
         var configuration = context.Services.GetConfiguration();
         context.Services.AddAbpDbContext<SchoolDbContext>(options => options.UseNpgsql(configuration.GetConnectionString("Default")));
+        context.Services.AddHttpClient(string.Empty).ConfigureHttpClient((sp, client) =>
+        {
+            var senseLinkUri = sp.GetRequiredService<IConfiguration>()["SenseLink:BaseAddress"];
+            client.BaseAddress = string.IsNullOrEmpty(senseLinkUri) ? null : new Uri(senseLinkUri);
+        });
     }
 
     public override async Task OnApplicationInitializationAsync(ApplicationInitializationContext context)

@@ -29,7 +29,8 @@ public class SenseLinkAppService : SchoolAppService, ISenseLinkAppService
     {
         _httpClient = httpClient;
         // The request paths below are relative, so they resolve against this base address.
-        _httpClient.BaseAddress = new Uri(SenseLinkUri);
+        // Mended: an address configured for the client (SenseLink:BaseAddress) wins; the constant stays the default.
+        _httpClient.BaseAddress ??= new Uri(SenseLinkUri);
     }
 
 

@@ -69,7 +69,7 @@ namespace Volo.Abp.Application.Dtos
     }
 
     [Serializable]
-    public class PagedAndSortedResultRequestDto
+    public class PagedResultRequestDto
     {
         public static int DefaultMaxResultCount { get; set; } = 10;
         public static int MaxMaxResultCount { get; set; } = 1000;
@@ -79,7 +79,11 @@ namespace Volo.Abp.Application.Dtos
 
         [System.ComponentModel.DataAnnotations.Range(1, int.MaxValue)]
         public virtual int MaxResultCount { get; set; } = DefaultMaxResultCount;
+    }
 
+    [Serializable]
+    public class PagedAndSortedResultRequestDto : PagedResultRequestDto
+    {
         public virtual string Sorting { get; set; }
     }
 }
