@@ -1,4 +1,6 @@
+using System;
 using AutoMapper;
+using Volo.Abp.Identity;
 using Volo.CmsKit.Tags;
 using Zaltavan.School.Ages;
 using Zaltavan.School.Attachments;
@@ -8,6 +10,7 @@ using Zaltavan.School.Contacts;
 using Zaltavan.School.Follows;
 using Zaltavan.School.Referrals;
 using Zaltavan.School.Salaries;
+using Zaltavan.School.Shared;
 using Zaltavan.School.Staffs;
 
 namespace Zaltavan.School;
@@ -36,6 +39,12 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<Job, JobDto>();
         CreateMap<JobCreateDto, Job>();
         CreateMap<JobUpdateDto, Job>();
+        CreateMap<Job, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+        CreateMap<Staff, StaffDto>();
+        CreateMap<StaffCreateDto, Staff>();
+        CreateMap<StaffUpdateDto, Staff>();
+        CreateMap<StaffWithNavigationProperties, StaffWithNavigationPropertiesDto>();
+        CreateMap<IdentityUser, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.UserName));
         CreateMap<PayUnitCategory, PayUnitCategoryDto>();
         CreateMap<PayUnitCategoryCreateDto, PayUnitCategory>();
         CreateMap<PayUnitCategoryUpdateDto, PayUnitCategory>();

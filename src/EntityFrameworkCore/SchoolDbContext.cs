@@ -28,6 +28,7 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<FollowUpWay> FollowUpWays { get; set; }
     public DbSet<ReferralCategory> ReferralCategories { get; set; }
     public DbSet<Job> Jobs { get; set; }
+    public DbSet<Staff> Staffs { get; set; }
     public DbSet<PayUnitCategory> PayUnitCategories { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
