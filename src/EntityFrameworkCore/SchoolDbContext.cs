@@ -24,6 +24,9 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
 {
     public DbSet<IdentityUser> Users { get; set; }
     public DbSet<EasyAbp.FileManagement.Files.File> Files { get; set; }
+    public DbSet<Zaltavan.FM.FiscalYears.FiscalYear> FiscalYears { get; set; }
+    public DbSet<Zaltavan.FM.Payments.PaymentMethod> PaymentMethods { get; set; }
+    public DbSet<Zaltavan.FM.Charges.ChargeItem> ChargeItems { get; set; }
     public DbSet<Age> Ages { get; set; }
     public DbSet<Student> Students { get; set; }
     public DbSet<SchoolGrade> SchoolGrades { get; set; }

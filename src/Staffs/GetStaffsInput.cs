@@ -1,4 +1,5 @@
 using System;
+using Zaltavan.School.Shared;
 using Volo.Abp.Application.Dtos;
 
 namespace Zaltavan.School.Staffs;
@@ -10,7 +11,7 @@ public class GetStaffsInput : PagedAndSortedResultRequestDto
     public string Surname { get; set; }
     public string FullName { get; set; }
     public string SerialNumber { get; set; }
-    public string Gender { get; set; }
+    public Gender? Gender { get; set; }
     public string PhoneNumber { get; set; }
     public string IDNumber { get; set; }
     public DateTime? OnboardDateMin { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using Zaltavan.School.Shared;
 using Volo.Abp.Domain.Entities;
 using Volo.Abp.MultiTenancy;
 
@@ -16,7 +17,7 @@ public class Staff : FullAuditedAggregateRoot<Guid>, IMultiTenant
 
     public virtual string SerialNumber { get; set; }
 
-    public virtual string Gender { get; set; }
+    public virtual Gender Gender { get; set; }
 
     public virtual string PhoneNumber { get; set; }
 

@@ -1,4 +1,5 @@
 using System;
+using Zaltavan.School.Shared;
 using System.Collections.Generic;
 
 namespace Zaltavan.School.Staffs;
@@ -9,7 +10,7 @@ public class StaffUpdateDto
     public string Surname { get; set; }
     public string FullName { get; set; }
     public string SerialNumber { get; set; }
-    public string Gender { get; set; }
+    public Gender Gender { get; set; }
     public string PhoneNumber { get; set; }
     public string IDNumber { get; set; }
     public DateTime? OnboardDate { get; set; }

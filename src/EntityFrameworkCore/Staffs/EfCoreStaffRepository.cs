@@ -1,4 +1,5 @@
 using System;
+using Zaltavan.School.Shared;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Dynamic.Core;
@@ -23,7 +24,7 @@ public class EfCoreStaffRepository : EfCoreRepository<SchoolDbContext, Staff, Gu
     }
 
     public virtual async Task<List<StaffWithNavigationProperties>> GetListWithNavigationPropertiesAsync(string filterText = null, string name = null, string surname = null, string fullName = null,
-        string serialNumber = null, string gender = null, string phoneNumber = null, string idNumber = null, DateTime? onboardDateMin = null, DateTime? onboardDateMax = null,
+        string serialNumber = null, Gender? gender = null, string phoneNumber = null, string idNumber = null, DateTime? onboardDateMin = null, DateTime? onboardDateMax = null,
         DateTime? departureDateMin = null, DateTime? departureDateMax = null, Guid? appUserId = null, Guid? jobId = null,
         string sorting = null, int maxResultCount = int.MaxValue, int skipCount = 0)
     {
@@ -34,7 +35,7 @@ public class EfCoreStaffRepository : EfCoreRepository<SchoolDbContext, Staff, Gu
     }
 
     public virtual async Task<long> GetCountAsync(string filterText = null, string name = null, string surname = null, string fullName = null,
-        string serialNumber = null, string gender = null, string phoneNumber = null, string idNumber = null, DateTime? onboardDateMin = null, DateTime? onboardDateMax = null,
+        string serialNumber = null, Gender? gender = null, string phoneNumber = null, string idNumber = null, DateTime? onboardDateMin = null, DateTime? onboardDateMax = null,
         DateTime? departureDateMin = null, DateTime? departureDateMax = null, Guid? appUserId = null, Guid? jobId = null)
     {
         return await ApplyFilter(await GetQueryForNavigationPropertiesAsync(), filterText, name, surname, fullName, serialNumber, gender, phoneNumber, idNumber,
@@ -53,17 +54,17 @@ public class EfCoreStaffRepository : EfCoreRepository<SchoolDbContext, Staff, Gu
     }
 
     protected virtual IQueryable<StaffWithNavigationProperties> ApplyFilter(IQueryable<StaffWithNavigationProperties> query, string filterText, string name, string surname, string fullName,
-        string serialNumber, string gender, string phoneNumber, string idNumber, DateTime? onboardDateMin, DateTime? onboardDateMax,
+        string serialNumber, Gender? gender, string phoneNumber, string idNumber, DateTime? onboardDateMin, DateTime? onboardDateMax,
         DateTime? departureDateMin, DateTime? departureDateMax, Guid? appUserId, Guid? jobId)
     {
         return query
             .WhereIf(!string.IsNullOrWhiteSpace(filterText), e => e.Staff.Name.Contains(filterText) || e.Staff.Surname.Contains(filterText) || e.Staff.FullName.Contains(filterText)
-                || e.Staff.SerialNumber.Contains(filterText) || e.Staff.Gender.Contains(filterText) || e.Staff.PhoneNumber.Contains(filterText) || e.Staff.IDNumber.Contains(filterText))
+                || e.Staff.SerialNumber.Contains(filterText) || e.Staff.PhoneNumber.Contains(filterText) || e.Staff.IDNumber.Contains(filterText))
             .WhereIf(!string.IsNullOrWhiteSpace(name), e => e.Staff.Name.Contains(name))
             .WhereIf(!string.IsNullOrWhiteSpace(surname), e => e.Staff.Surname.Contains(surname))
             .WhereIf(!string.IsNullOrWhiteSpace(fullName), e => e.Staff.FullName.Contains(fullName))
             .WhereIf(!string.IsNullOrWhiteSpace(serialNumber), e => e.Staff.SerialNumber.Contains(serialNumber))
-            .WhereIf(!string.IsNullOrWhiteSpace(gender), e => e.Staff.Gender == gender)
+            .WhereIf(gender.HasValue, e => e.Staff.Gender == gender)
             .WhereIf(!string.IsNullOrWhiteSpace(phoneNumber), e => e.Staff.PhoneNumber.Contains(phoneNumber))
             .WhereIf(!string.IsNullOrWhiteSpace(idNumber), e => e.Staff.IDNumber.Contains(idNumber))
             .WhereIf(onboardDateMin.HasValue, e => e.Staff.OnboardDate >= onboardDateMin.Value)
