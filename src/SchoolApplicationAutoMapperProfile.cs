@@ -83,6 +83,11 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<ClassUpdateDto, Class>();
         CreateMap<ClassWithNavigationProperties, ClassWithNavigationPropertiesDto>();
 
+        CreateMap<Class, LookupDto<Guid>>();
+        CreateMap<Staff, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.FullName));
+        CreateMap<ClassStaff, ClassStaffDto>();
+        CreateMap<ClassStaffWithNavigationProperties, ClassStaffWithNavigationPropertiesDto>();
+
         CreateMap<Building, BuildingDto>();
         CreateMap<BuildingCreateDto, Building>();
         CreateMap<BuildingUpdateDto, Building>();

@@ -47,6 +47,7 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<ClassCategory> ClassCategories { get; set; }
     public DbSet<Class> Classes { get; set; }
     public DbSet<Building> Buildings { get; set; }
+    public DbSet<ClassStaff> ClassStaffs { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
     {
