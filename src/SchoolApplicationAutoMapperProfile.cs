@@ -18,6 +18,8 @@ using Zaltavan.School.Grades;
 using Zaltavan.School.Schools;
 using Zaltavan.School.Shared;
 using Zaltavan.School.Terms;
+using Zaltavan.School.Rooms;
+using Zaltavan.School.Bunks;
 
 namespace Zaltavan.School;
 
@@ -86,5 +88,17 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<Building, BuildingDto>();
         CreateMap<BuildingCreateDto, Building>();
         CreateMap<BuildingUpdateDto, Building>();
+        CreateMap<Building, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+
+        CreateMap<Room, RoomDto>();
+        CreateMap<RoomCreateDto, Room>();
+        CreateMap<RoomUpdateDto, Room>();
+        CreateMap<RoomWithNavigationProperties, RoomWithNavigationPropertiesDto>();
+        CreateMap<Room, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+
+        CreateMap<Bunk, BunkDto>();
+        CreateMap<BunkCreateDto, Bunk>();
+        CreateMap<BunkUpdateDto, Bunk>();
+        CreateMap<BunkWithNavigationProperties, BunkWithNavigationPropertiesDto>();
     }
 }

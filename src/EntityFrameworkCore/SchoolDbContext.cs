@@ -17,6 +17,8 @@ using Zaltavan.School.Classes;
 using Zaltavan.School.Grades;
 using Zaltavan.School.Schools;
 using Zaltavan.School.Terms;
+using Zaltavan.School.Rooms;
+using Zaltavan.School.Bunks;
 
 namespace Zaltavan.School.EntityFrameworkCore;
 
@@ -47,6 +49,8 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<ClassCategory> ClassCategories { get; set; }
     public DbSet<Class> Classes { get; set; }
     public DbSet<Building> Buildings { get; set; }
+    public DbSet<Room> Rooms { get; set; }
+    public DbSet<Bunk> Bunks { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
     {
@@ -77,5 +81,6 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
         builder.Entity<ClassCategory>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<Class>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<Building>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<Room>(b => b.Property(x => x.Name).IsRequired());
     }
 }

@@ -1,0 +1,9 @@
+namespace Zaltavan.School.Rooms
+{
+    public enum BunkStatus
+    {
+        Vacant,
+        Occupied,
+        Maintenance
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace Zaltavan.School.Rooms
+{
+    public class RoomCreateDto
+    {
+        [Required]
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public int Floor { get; set; }
+        public int Capacity { get; set; }
+        public string State { get; set; }
+        public RoomUsageType UsageType { get; set; }
+        public Guid? OUId { get; set; }
+        public Guid? BuildingId { get; set; }
+        public bool IsBatchCreateBunks { get; set; }
+    }
+}
