@@ -4,14 +4,17 @@ using Volo.Abp.Identity;
 using Volo.CmsKit.Tags;
 using Zaltavan.School.Ages;
 using Zaltavan.School.Attachments;
+using Zaltavan.School.Comments;
 using Zaltavan.School.SchoolGrades;
 using Zaltavan.School.Tags;
 using Zaltavan.School.Contacts;
 using Zaltavan.School.Follows;
 using Zaltavan.School.Referrals;
+using Zaltavan.School.RewardPoints;
 using Zaltavan.School.Salaries;
 using Zaltavan.School.Shared;
 using Zaltavan.School.Staffs;
+using Zaltavan.School.Students;
 using Zaltavan.School.Buildings;
 using Zaltavan.School.Classes;
 using Zaltavan.School.Grades;
@@ -86,5 +89,31 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<Building, BuildingDto>();
         CreateMap<BuildingCreateDto, Building>();
         CreateMap<BuildingUpdateDto, Building>();
+
+        CreateMap<Student, StudentDto>();
+        CreateMap<Student, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.FullName));
+
+        CreateMap<RewardPointsHistory, RewardPointsHistoryDto>();
+        CreateMap<RewardPointsHistoryCreateDto, RewardPointsHistory>();
+        CreateMap<RewardPointsHistoryUpdateDto, RewardPointsHistory>();
+        CreateMap<RewardPointsHistoryWithNavigationProperties, RewardPointsHistoryWithNavigationPropertiesDto>();
+
+        CreateMap<Follow, FollowDto>();
+        CreateMap<FollowCreateDto, Follow>();
+        CreateMap<FollowUpdateDto, Follow>();
+        CreateMap<FollowWithNavigationProperties, FollowWithNavigationPropertiesDto>();
+        CreateMap<Follow, LookupDto<Guid?>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Record));
+        CreateMap<FollowUpWay, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+        CreateMap<FollowStatus, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+
+        CreateMap<Comment, CommentDto>();
+        CreateMap<CommentCreateDto, Comment>();
+        CreateMap<CommentUpdateDto, Comment>();
+        CreateMap<CommentWithNavigationProperties, CommentWithNavigationPropertiesDto>();
+
+        CreateMap<ContactPerson, ContactPersonDto>();
+        CreateMap<ContactPersonCreateDto, ContactPerson>();
+        CreateMap<ContactPersonUpdateDto, ContactPerson>();
+        CreateMap<ContactPersonWithNavigationProperties, ContactPersonWithNavigationPropertiesDto>();
     }
 }

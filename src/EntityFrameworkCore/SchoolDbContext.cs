@@ -5,9 +5,11 @@ using Volo.CmsKit.EntityFrameworkCore;
 using Volo.CmsKit.Tags;
 using Zaltavan.School.Ages;
 using Zaltavan.School.Attachments;
+using Zaltavan.School.Comments;
 using Zaltavan.School.Contacts;
 using Zaltavan.School.Follows;
 using Zaltavan.School.Referrals;
+using Zaltavan.School.RewardPoints;
 using Zaltavan.School.Salaries;
 using Zaltavan.School.SchoolGrades;
 using Zaltavan.School.Staffs;
@@ -47,6 +49,10 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<ClassCategory> ClassCategories { get; set; }
     public DbSet<Class> Classes { get; set; }
     public DbSet<Building> Buildings { get; set; }
+    public DbSet<RewardPointsHistory> RewardPointsHistories { get; set; }
+    public DbSet<Follow> Follows { get; set; }
+    public DbSet<Comment> Comments { get; set; }
+    public DbSet<ContactPerson> ContactPersons { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
     {
@@ -77,5 +83,11 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
         builder.Entity<ClassCategory>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<Class>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<Building>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<Comment>(b => b.Property(x => x.Content).IsRequired());
+        builder.Entity<ContactPerson>(b =>
+        {
+            b.Property(x => x.FullName).IsRequired();
+            b.Property(x => x.PhoneNumber).IsRequired();
+        });
     }
 }

@@ -46,9 +46,10 @@ namespace Volo.Abp.Uow
                 await dbContext.Database.CommitTransactionAsync();
             }
 
-            foreach (var handler in _completedHandlers)
+            // By index: a handler may add more (an event published after the commit).
+            for (var i = 0; i < _completedHandlers.Count; i++)
             {
-                await handler();
+                await _completedHandlers[i]();
             }
 
             await SaveChangesAsync();

@@ -1,0 +1,18 @@
+using System;
+
+namespace Zaltavan.School.Follows;
+
+public class FollowCreateDto
+{
+    public string Record { get; set; }
+    public DateTime? NextFollowUpTime { get; set; }
+    public string Source { get; set; }
+    public int SourceType { get; set; }
+    public int RecordType { get; set; }
+    public Guid? FollowUpWayId { get; set; }
+    public Guid? FollowStatusId { get; set; }
+    public Guid? StudentId { get; set; }
+    public bool IsSendSmsToParents { get; set; }
+    public bool IsAddOrReduceRewardPoints { get; set; }
+    public int Points { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace Zaltavan.School.RewardPoints;
+
+public enum RewardPointType
+{
+    Increase,
+    RuleTurnOn,
+    Registration
+}

@@ -1,0 +1,7 @@
+namespace Zaltavan.School.RewardPoints;
+
+public enum RewardPointsActivatingDelayPeriod
+{
+    Hours,
+    Days
+}
