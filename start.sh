@@ -5,6 +5,10 @@ cd "$(dirname "$0")"
 if ! command -v pg_ctlcluster >/dev/null; then
   apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y postgresql
 fi
+# EPPlus's AutoFit (Excel exports) measures text with System.Drawing, which needs GDI+ (libgdiplus) on Linux.
+if ! ldconfig -p | grep libgdiplus >/dev/null; then
+  apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y libgdiplus
+fi
 pg_lsclusters -h | grep -q online || service postgresql start
 until pg_isready -q -h localhost; do sleep 1; done
 su postgres -c "psql -q -c \"ALTER USER postgres PASSWORD 'postgres'\""

@@ -37,6 +37,9 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<FollowStatus> FollowStatuses { get; set; }
     public DbSet<FollowUpWay> FollowUpWays { get; set; }
     public DbSet<ReferralCategory> ReferralCategories { get; set; }
+    public DbSet<Referral> Referrals { get; set; }
+    public DbSet<ReferralSettlement> ReferralSettlements { get; set; }
+    public DbSet<ReferralSettlementNote> ReferralSettlementNotes { get; set; }
     public DbSet<Job> Jobs { get; set; }
     public DbSet<Staff> Staffs { get; set; }
     public DbSet<PayUnitCategory> PayUnitCategories { get; set; }
@@ -68,6 +71,8 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
         builder.Entity<FollowStatus>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<FollowUpWay>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<ReferralCategory>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<ReferralSettlement>(b => b.Property(x => x.SettlementNumber).IsRequired());
+        builder.Entity<ReferralSettlementNote>(b => b.Property(x => x.Note).IsRequired());
         builder.Entity<Job>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<PayUnitCategory>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<Grade>(b => b.Property(x => x.Name).IsRequired());

@@ -2,4 +2,7 @@ namespace Zaltavan.School.Referrals;
 
 public enum ReferralType
 {
+    Student,
+    Staff,
+    Agent
 }

@@ -1,0 +1,8 @@
+namespace Zaltavan.School.Referrals;
+
+public class ReferralSettlementWithNavigationProperties
+{
+    public ReferralSettlement ReferralSettlement { get; set; }
+
+    public Referral Referral { get; set; }
+}
