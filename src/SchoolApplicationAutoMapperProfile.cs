@@ -47,6 +47,22 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<ReferralCategory, ReferralCategoryDto>();
         CreateMap<ReferralCategoryCreateDto, ReferralCategory>();
         CreateMap<ReferralCategoryUpdateDto, ReferralCategory>();
+        CreateMap<ReferralCategory, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+        CreateMap<Referral, ReferralDto>();
+        CreateMap<ReferralCreateDto, Referral>();
+        CreateMap<ReferralUpdateDto, Referral>();
+        CreateMap<ReferralWithNavigationProperties, ReferralWithNavigationPropertiesDto>();
+        CreateMap<Referral, LookupDto<Guid?>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.KeyResult));
+        CreateMap<Student, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.FullName));
+        CreateMap<ReferralSettlement, ReferralSettlementDto>();
+        CreateMap<ReferralSettlementCreateDto, ReferralSettlement>();
+        CreateMap<ReferralSettlementUpdateDto, ReferralSettlement>();
+        CreateMap<ReferralSettlementWithNavigationProperties, ReferralSettlementWithNavigationPropertiesDto>();
+        CreateMap<ReferralSettlement, LookupDto<Guid?>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.SettlementNumber));
+        CreateMap<ReferralSettlementNote, ReferralSettlementNoteDto>();
+        CreateMap<ReferralSettlementNoteCreateDto, ReferralSettlementNote>();
+        CreateMap<ReferralSettlementNoteUpdateDto, ReferralSettlementNote>();
+        CreateMap<ReferralSettlementNoteWithNavigationProperties, ReferralSettlementNoteWithNavigationPropertiesDto>();
         CreateMap<Job, JobDto>();
         CreateMap<JobCreateDto, Job>();
         CreateMap<JobUpdateDto, Job>();
@@ -110,7 +126,6 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<BunkWithNavigationProperties, BunkWithNavigationPropertiesDto>();
 
         CreateMap<Student, StudentDto>();
-        CreateMap<Student, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.FullName));
 
         CreateMap<RewardPointsHistory, RewardPointsHistoryDto>();
         CreateMap<RewardPointsHistoryCreateDto, RewardPointsHistory>();
