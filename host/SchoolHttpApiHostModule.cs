@@ -1,9 +1,11 @@
 using System;
+using System.IO;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Volo.Abp;
 using Volo.Abp.AspNetCore.Mvc;
 using Volo.Abp.Domain.Repositories;
@@ -11,6 +13,7 @@ using Volo.Abp.Identity;
 using Volo.Abp.Modularity;
 using Volo.Abp.Uow;
 using Zaltavan.School.EntityFrameworkCore;
+using Zaltavan.School.Storage;
 
 namespace Zaltavan.School;
 
@@ -27,6 +30,11 @@ public class SchoolHttpApiHostModule : AbpModule
         {
             var senseLinkUri = sp.GetRequiredService<IConfiguration>()["SenseLink:BaseAddress"];
             client.BaseAddress = string.IsNullOrEmpty(senseLinkUri) ? null : new Uri(senseLinkUri);
+        });
+        context.Services.AddOptions<AppFolderOptions>().Bind(configuration.GetSection("AppFolder")).PostConfigure<IHostEnvironment>((options, environment) =>
+        {
+            options.ImagesFolder = Path.Combine(environment.ContentRootPath, options.ImagesFolder);
+            options.FontsFolder = Path.Combine(environment.ContentRootPath, options.FontsFolder);
         });
     }
 

@@ -1,0 +1,7 @@
+namespace Zaltavan.School.Storage;
+
+public class AppFolderOptions
+{
+    public string ImagesFolder { get; set; }
+    public string FontsFolder { get; set; }
+}
