@@ -86,5 +86,22 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<Building, BuildingDto>();
         CreateMap<BuildingCreateDto, Building>();
         CreateMap<BuildingUpdateDto, Building>();
+
+        CreateMap<PayUnitCategory, LookupDto<Guid?>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+        CreateMap<PayUnit, PayUnitDto>();
+        CreateMap<PayUnitCreateDto, PayUnit>();
+        CreateMap<PayUnitUpdateDto, PayUnit>();
+        CreateMap<PayUnitWithNavigationProperties, PayUnitWithNavigationPropertiesDto>();
+        CreateMap<PayUnit, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+
+        CreateMap<PayStructure, PayStructureDto>();
+        CreateMap<PayStructureCreateDto, PayStructure>();
+        CreateMap<PayStructureUpdateDto, PayStructure>();
+        CreateMap<PayStructure, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+
+        CreateMap<PayStructurePayUnit, PayStructurePayUnitDto>();
+        CreateMap<PayStructurePayUnitCreateDto, PayStructurePayUnit>();
+        CreateMap<PayStructurePayUnitUpdateDto, PayStructurePayUnit>();
+        CreateMap<PayStructurePayUnitWithNavigationProperties, PayStructurePayUnitWithNavigationPropertiesDto>();
     }
 }

@@ -47,6 +47,9 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<ClassCategory> ClassCategories { get; set; }
     public DbSet<Class> Classes { get; set; }
     public DbSet<Building> Buildings { get; set; }
+    public DbSet<PayUnit> PayUnits { get; set; }
+    public DbSet<PayStructure> PayStructures { get; set; }
+    public DbSet<PayStructurePayUnit> PayStructurePayUnits { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
     {
@@ -77,5 +80,11 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
         builder.Entity<ClassCategory>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<Class>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<Building>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<PayUnit>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<PayStructure>(b =>
+        {
+            b.Property(x => x.Name).IsRequired();
+            b.HasMany(x => x.PayStructurePayUnits).WithOne().HasForeignKey(x => x.PayStructureId);
+        });
     }
 }

@@ -1,0 +1,9 @@
+using System;
+using System.Threading.Tasks;
+
+namespace Zaltavan.School.Salaries;
+
+public interface IPayStructureManager
+{
+    Task<decimal> GetTotalPayAmount(Guid? tenantId, Guid payStructureId);
+}

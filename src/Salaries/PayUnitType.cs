@@ -1,0 +1,9 @@
+namespace Zaltavan.School.Salaries;
+
+public enum PayUnitType
+{
+    Normal,
+    Attendance,
+    PositionAttendance,
+    Difference
+}
