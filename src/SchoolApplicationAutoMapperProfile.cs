@@ -103,5 +103,17 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<PayStructurePayUnitCreateDto, PayStructurePayUnit>();
         CreateMap<PayStructurePayUnitUpdateDto, PayStructurePayUnit>();
         CreateMap<PayStructurePayUnitWithNavigationProperties, PayStructurePayUnitWithNavigationPropertiesDto>();
+
+        CreateMap<Salary, SalaryDto>();
+        CreateMap<SalaryCreateDto, Salary>();
+        CreateMap<SalaryUpdateDto, Salary>();
+        CreateMap<SalaryWithNavigationProperties, SalaryWithNavigationPropertiesDto>();
+        CreateMap<Salary, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+        CreateMap<Staff, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.FullName));
+
+        CreateMap<PayItem, PayItemDto>();
+        CreateMap<PayItemCreateDto, PayItem>();
+        CreateMap<PayItemUpdateDto, PayItem>();
+        CreateMap<PayItemWithNavigationProperties, PayItemWithNavigationPropertiesDto>();
     }
 }

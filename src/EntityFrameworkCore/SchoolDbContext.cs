@@ -50,6 +50,9 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<PayUnit> PayUnits { get; set; }
     public DbSet<PayStructure> PayStructures { get; set; }
     public DbSet<PayStructurePayUnit> PayStructurePayUnits { get; set; }
+    public DbSet<Salary> Salaries { get; set; }
+    public DbSet<PayItem> PayItems { get; set; }
+    public DbSet<StaffPayStructure> StaffPayStructures { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
     {
@@ -85,6 +88,11 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
         {
             b.Property(x => x.Name).IsRequired();
             b.HasMany(x => x.PayStructurePayUnits).WithOne().HasForeignKey(x => x.PayStructureId);
+        });
+        builder.Entity<PayItem>(b =>
+        {
+            b.Property(x => x.Name).IsRequired();
+            b.HasOne(x => x.Salary).WithMany().HasForeignKey(x => x.SalaryId);
         });
     }
 }

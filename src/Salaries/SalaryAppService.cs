@@ -250,6 +250,7 @@ public class SalaryAppService : SchoolAppService, ISalaryAppService
         // structure, dates and amounts.
         var salary = await _salaryRepository.GetAsync(id);
         await _salaryRepository.DeleteAsync(id);
+        await _payItemRepository.DeleteManyAsync(await AsyncExecuter.ToListAsync((await _payItemRepository.GetQueryableAsync()).Where(x => x.SalaryId == id)));
         // Missing staff or pay structure ids are sent as Guid.Empty, because the event's fields
         // are not nullable.
         await _distributedEventBus.PublishAsync(new SalaryAmountChangedEto
@@ -320,7 +321,7 @@ public class SalaryAppService : SchoolAppService, ISalaryAppService
 
         var payItems = new List<PayItem>();
         var payStructurePayUnits = await _payStructurePayUnitRepository.GetListWithNavigationPropertiesAsync(
-            payStructureId: salary.PayStructureId, maxResultCount: int.MaxValue); //过滤掉不在PayStructurePayUnit中出现的PayUnit
+            payStructureId: salary.PayStructureId ?? Guid.Empty, maxResultCount: int.MaxValue); //过滤掉不在PayStructurePayUnit中出现的PayUnit
         // Pay units are sorted by DisplayOrder before numbering, so each item's displayOrder (i)
         // follows the structure's order, starting at 0.
         payStructurePayUnits = payStructurePayUnits.OrderBy(x => x.PayStructurePayUnit.DisplayOrder).ToList();
@@ -402,8 +403,8 @@ public class SalaryAppService : SchoolAppService, ISalaryAppService
                 payItem.Salary = salary;
 
                 // Units flagged NotIncludedInTotal are still stored as pay items but add nothing
-                // to either salary total.
-                if (!payStructurePayUnitWithNavigationProperty.PayStructurePayUnit.NotIncludedInTotal)
+                // to either salary total; a deduction only comes off ActualPaid, below.
+                if (!payStructurePayUnitWithNavigationProperty.PayStructurePayUnit.NotIncludedInTotal && !payStructurePayUnitWithNavigationProperty.PayStructurePayUnit.IsDeduction)
                 {
                     salaryAbsolutePaid += payItem.ActualPaid;
                     salaryActualPaid += payItem.ActualPaid;
@@ -423,10 +424,10 @@ public class SalaryAppService : SchoolAppService, ISalaryAppService
                 payItems.Add(payItem);
             }
 
-            // A difference line is added only when the planned cost and the structure's total pay
-            // differ. For example, planned 5000 against a structure total of 4800 adds a line of
-            // 200, and planned 4500 adds a line of -300.
-            if (structurePaymentAmount != plannedCost)
+            // A difference line is added only when a planned cost is given and it differs from the
+            // structure's total pay. For example, planned 5000 against a structure total of 4800
+            // adds a line of 200, and planned 4500 adds a line of -300.
+            if (plannedCost != 0 && structurePaymentAmount != plannedCost)
             {
                 var difference = plannedCost - structurePaymentAmount;
                 var differencePayItem = new PayItem(GuidGenerator.Create(),
@@ -604,7 +605,7 @@ public class SalaryAppService : SchoolAppService, ISalaryAppService
 
                 payItem.ActualPaid = payItem.BaseAmount * factor;
 
-                if (!payStructurePayUnit.NotIncludedInTotal)
+                if (!payStructurePayUnit.NotIncludedInTotal && !payStructurePayUnit.IsDeduction)
                 {
                     salaryAbsolutePaid += payItem.ActualPaid;
                     salaryActualPaid += payItem.ActualPaid;

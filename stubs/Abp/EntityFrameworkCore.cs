@@ -201,7 +201,13 @@ namespace Volo.Abp.Domain.Repositories.EntityFrameworkCore
 
         public virtual async Task<TEntity> UpdateAsync(TEntity entity, bool autoSave = false)
         {
-            (await GetDbContextAsync()).Update(entity);
+            // As ABP: an entity the context already tracks (e.g. just inserted) keeps its state.
+            var dbContext = await GetDbContextAsync();
+            if (dbContext.Entry(entity).State == EntityState.Detached)
+            {
+                dbContext.Update(entity);
+            }
+
             await SaveIfAsync(autoSave);
             return entity;
         }

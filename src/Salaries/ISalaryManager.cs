@@ -1,0 +1,9 @@
+using System;
+using System.Threading.Tasks;
+
+namespace Zaltavan.School.Salaries;
+
+public interface ISalaryManager
+{
+    Task<string> GetNewSerialNumber(Guid? tenantId);
+}
