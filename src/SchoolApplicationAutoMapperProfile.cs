@@ -2,6 +2,7 @@ using System;
 using AutoMapper;
 using Volo.Abp.Identity;
 using Volo.CmsKit.Tags;
+using Zaltavan.FM.FiscalYears;
 using Zaltavan.School.Ages;
 using Zaltavan.School.Attachments;
 using Zaltavan.School.SchoolGrades;
@@ -115,5 +116,16 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<PayItemCreateDto, PayItem>();
         CreateMap<PayItemUpdateDto, PayItem>();
         CreateMap<PayItemWithNavigationProperties, PayItemWithNavigationPropertiesDto>();
+
+        CreateMap<StaffPayStructure, StaffPayStructureDto>();
+        CreateMap<StaffPayStructureCreateDto, StaffPayStructure>();
+        CreateMap<StaffPayStructureUpdateDto, StaffPayStructure>();
+        CreateMap<StaffPayStructureWithNavigationProperties, StaffPayStructureWithNavigationPropertiesDto>();
+
+        CreateMap<StaffAnnualCost, StaffAnnualCostDto>();
+        CreateMap<StaffAnnualCostCreateDto, StaffAnnualCost>();
+        CreateMap<StaffAnnualCostUpdateDto, StaffAnnualCost>();
+        CreateMap<StaffAnnualCostWithNavigationProperties, StaffAnnualCostWithNavigationPropertiesDto>();
+        CreateMap<FiscalYearDto, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
     }
 }

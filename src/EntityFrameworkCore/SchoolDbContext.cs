@@ -53,6 +53,7 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<Salary> Salaries { get; set; }
     public DbSet<PayItem> PayItems { get; set; }
     public DbSet<StaffPayStructure> StaffPayStructures { get; set; }
+    public DbSet<StaffAnnualCost> StaffAnnualCosts { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
     {

@@ -122,9 +122,8 @@ public class StaffAnnualCostsAppService : ApplicationService, IStaffAnnualCostsA
 
     public virtual async Task<PagedResultDto<LookupDto<Guid>>> GetFiscalYearLookupAsync(LookupRequestDto input)
     {
-        // Paging is passed through as the page size only; SkipCount from the request is not
-        // forwarded.
-        var fiscalYears = await _fiscalYearsAppService.GetListAsync(new GetFiscalYearsInput { MaxResultCount = input.MaxResultCount, FilterText = input.Filter });
+        // Paging is passed through: page size and SkipCount from the request.
+        var fiscalYears = await _fiscalYearsAppService.GetListAsync(new GetFiscalYearsInput { MaxResultCount = input.MaxResultCount, SkipCount = input.SkipCount, FilterText = input.Filter });
         var lookupData = await fiscalYears.Items.ToDynamicListAsync<FiscalYearDto>();
         var totalCount = fiscalYears.TotalCount;
 
@@ -178,13 +177,15 @@ public class StaffAnnualCostsAppService : ApplicationService, IStaffAnnualCostsA
 
         var staffAnnualCost = await _staffAnnualCostRepository.GetAsync(id);
 
-        // Looked up before mapping so the copied name and code follow the fiscal year sent in the
-        // update; start and end dates are not refreshed here.
+        // Looked up before mapping so the copied name, code and dates follow the fiscal year sent
+        // in the update.
         var fiscalYearInfo = await _fiscalYearsAppService.GetAsync(input.FiscalYearId);
 
         ObjectMapper.Map(input, staffAnnualCost);
         staffAnnualCost.FiscalYearName = fiscalYearInfo?.Name;
         staffAnnualCost.FiscalYearCode = fiscalYearInfo?.Code;
+        staffAnnualCost.StartDate = fiscalYearInfo?.StartDate ?? staffAnnualCost.StartDate;
+        staffAnnualCost.EndDate = fiscalYearInfo?.EndDate ?? staffAnnualCost.EndDate;
         staffAnnualCost = await _staffAnnualCostRepository.UpdateAsync(staffAnnualCost, autoSave: true);
 
         return ObjectMapper.Map<StaffAnnualCost, StaffAnnualCostDto>(staffAnnualCost);

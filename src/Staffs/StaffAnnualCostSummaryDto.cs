@@ -1,0 +1,10 @@
+namespace Zaltavan.School.Staffs;
+
+public class StaffAnnualCostSummaryDto
+{
+    public decimal EstimatedCostSubTotal { get; set; }
+
+    public decimal CurrentCostSubTotal { get; set; }
+
+    public decimal ActualCostSubTotal { get; set; }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Zaltavan.School.Staffs;
+
+public class StaffAnnualPayPlanUpdateDto
+{
+    public Guid StaffId { get; set; }
+    public Guid FiscalYearId { get; set; }
+}
