@@ -2,6 +2,7 @@ using System;
 using AutoMapper;
 using Volo.Abp.Identity;
 using Volo.CmsKit.Tags;
+using Zaltavan.FM.FiscalYears;
 using Zaltavan.School.Ages;
 using Zaltavan.School.Attachments;
 using Zaltavan.School.Comments;
@@ -149,5 +150,44 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<ContactPersonCreateDto, ContactPerson>();
         CreateMap<ContactPersonUpdateDto, ContactPerson>();
         CreateMap<ContactPersonWithNavigationProperties, ContactPersonWithNavigationPropertiesDto>();
+
+        CreateMap<PayUnitCategory, LookupDto<Guid?>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+        CreateMap<PayUnit, PayUnitDto>();
+        CreateMap<PayUnitCreateDto, PayUnit>();
+        CreateMap<PayUnitUpdateDto, PayUnit>();
+        CreateMap<PayUnitWithNavigationProperties, PayUnitWithNavigationPropertiesDto>();
+        CreateMap<PayUnit, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+
+        CreateMap<PayStructure, PayStructureDto>();
+        CreateMap<PayStructureCreateDto, PayStructure>();
+        CreateMap<PayStructureUpdateDto, PayStructure>();
+        CreateMap<PayStructure, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+
+        CreateMap<PayStructurePayUnit, PayStructurePayUnitDto>();
+        CreateMap<PayStructurePayUnitCreateDto, PayStructurePayUnit>();
+        CreateMap<PayStructurePayUnitUpdateDto, PayStructurePayUnit>();
+        CreateMap<PayStructurePayUnitWithNavigationProperties, PayStructurePayUnitWithNavigationPropertiesDto>();
+
+        CreateMap<Salary, SalaryDto>();
+        CreateMap<SalaryCreateDto, Salary>();
+        CreateMap<SalaryUpdateDto, Salary>();
+        CreateMap<SalaryWithNavigationProperties, SalaryWithNavigationPropertiesDto>();
+        CreateMap<Salary, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+
+        CreateMap<PayItem, PayItemDto>();
+        CreateMap<PayItemCreateDto, PayItem>();
+        CreateMap<PayItemUpdateDto, PayItem>();
+        CreateMap<PayItemWithNavigationProperties, PayItemWithNavigationPropertiesDto>();
+
+        CreateMap<StaffPayStructure, StaffPayStructureDto>();
+        CreateMap<StaffPayStructureCreateDto, StaffPayStructure>();
+        CreateMap<StaffPayStructureUpdateDto, StaffPayStructure>();
+        CreateMap<StaffPayStructureWithNavigationProperties, StaffPayStructureWithNavigationPropertiesDto>();
+
+        CreateMap<StaffAnnualCost, StaffAnnualCostDto>();
+        CreateMap<StaffAnnualCostCreateDto, StaffAnnualCost>();
+        CreateMap<StaffAnnualCostUpdateDto, StaffAnnualCost>();
+        CreateMap<StaffAnnualCostWithNavigationProperties, StaffAnnualCostWithNavigationPropertiesDto>();
+        CreateMap<FiscalYearDto, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
     }
 }

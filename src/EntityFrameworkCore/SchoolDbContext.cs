@@ -61,6 +61,13 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<Follow> Follows { get; set; }
     public DbSet<Comment> Comments { get; set; }
     public DbSet<ContactPerson> ContactPersons { get; set; }
+    public DbSet<PayUnit> PayUnits { get; set; }
+    public DbSet<PayStructure> PayStructures { get; set; }
+    public DbSet<PayStructurePayUnit> PayStructurePayUnits { get; set; }
+    public DbSet<Salary> Salaries { get; set; }
+    public DbSet<PayItem> PayItems { get; set; }
+    public DbSet<StaffPayStructure> StaffPayStructures { get; set; }
+    public DbSet<StaffAnnualCost> StaffAnnualCosts { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
     {
@@ -99,6 +106,17 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
         {
             b.Property(x => x.FullName).IsRequired();
             b.Property(x => x.PhoneNumber).IsRequired();
+        });
+        builder.Entity<PayUnit>(b => b.Property(x => x.Name).IsRequired());
+        builder.Entity<PayStructure>(b =>
+        {
+            b.Property(x => x.Name).IsRequired();
+            b.HasMany(x => x.PayStructurePayUnits).WithOne().HasForeignKey(x => x.PayStructureId);
+        });
+        builder.Entity<PayItem>(b =>
+        {
+            b.Property(x => x.Name).IsRequired();
+            b.HasOne(x => x.Salary).WithMany().HasForeignKey(x => x.SalaryId);
         });
     }
 }
