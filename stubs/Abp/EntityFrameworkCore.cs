@@ -201,7 +201,8 @@ namespace Volo.Abp.Domain.Repositories.EntityFrameworkCore
 
         public virtual async Task<TEntity> UpdateAsync(TEntity entity, bool autoSave = false)
         {
-            // As ABP: an entity the context already tracks (e.g. just inserted) keeps its state.
+            // As ABP: an entity the context already tracks (e.g. just inserted) keeps its state; Entry() detects its
+            // changes, so a modified entity gets its new concurrency stamp before it is returned.
             var dbContext = await GetDbContextAsync();
             if (dbContext.Entry(entity).State == EntityState.Detached)
             {

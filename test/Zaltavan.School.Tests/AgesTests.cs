@@ -26,8 +26,9 @@ public class AgesTests(SchoolApiFactory factory)
         Assert.Equal("age-list-seven", Assert.Single(page.Items).Name);
         Assert.Equal(6, (await client.GetFromJsonAsync<AgeDto>($"{Url}/{six.Id}")).Value);
 
-        var updated = await client.PutAsJsonAsync($"{Url}/{six.Id}", new AgeUpdateDto { Name = "age-list-six", Value = 16, ConcurrencyStamp = six.ConcurrencyStamp });
-        Assert.Equal(16, (await updated.Content.ReadFromJsonAsync<AgeDto>()).Value);
+        var updated = await (await client.PutAsJsonAsync($"{Url}/{six.Id}", new AgeUpdateDto { Name = "age-list-six", Value = 15, ConcurrencyStamp = six.ConcurrencyStamp })).Content.ReadFromJsonAsync<AgeDto>();
+        var again = await client.PutAsJsonAsync($"{Url}/{six.Id}", new AgeUpdateDto { Name = "age-list-six", Value = 16, ConcurrencyStamp = updated.ConcurrencyStamp });
+        Assert.Equal(16, (await again.Content.ReadFromJsonAsync<AgeDto>()).Value);
         var stale = await client.PutAsJsonAsync($"{Url}/{six.Id}", new AgeUpdateDto { Name = "age-list-six", Value = 26, ConcurrencyStamp = six.ConcurrencyStamp });
         Assert.Equal(HttpStatusCode.Conflict, stale.StatusCode);
         Assert.Equal(16, (await client.GetFromJsonAsync<AgeDto>($"{Url}/{six.Id}")).Value);
