@@ -3,6 +3,7 @@ using AutoMapper;
 using Volo.Abp.Identity;
 using Volo.CmsKit.Tags;
 using Zaltavan.School.Ages;
+using Zaltavan.School.Approvals;
 using Zaltavan.School.Attachments;
 using Zaltavan.School.Comments;
 using Zaltavan.School.SchoolGrades;
@@ -149,5 +150,33 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<ContactPersonCreateDto, ContactPerson>();
         CreateMap<ContactPersonUpdateDto, ContactPerson>();
         CreateMap<ContactPersonWithNavigationProperties, ContactPersonWithNavigationPropertiesDto>();
+
+        CreateMap<Leave, LeaveDto>();
+        CreateMap<LeaveCreateDto, Leave>();
+        CreateMap<LeaveBulkCreateDto, Leave>();
+        CreateMap<LeaveUpdateDto, Leave>();
+        CreateMap<LeaveWithNavigationProperties, LeaveWithNavigationPropertiesDto>();
+        CreateMap<Leave, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Number));
+
+        CreateMap<LeaveChange, LeaveChangeDto>();
+        CreateMap<LeaveChangeCreateDto, LeaveChange>();
+        CreateMap<LeaveChangeUpdateDto, LeaveChange>();
+        CreateMap<LeaveChangeWithNavigationProperties, LeaveChangeWithNavigationPropertiesDto>();
+
+        CreateMap<Approver, ApproverDto>();
+        CreateMap<ApproverCreateDto, Approver>();
+        CreateMap<ApproverUpdateDto, Approver>();
+        CreateMap<ApproverWithNavigationProperties, ApproverWithNavigationPropertiesDto>();
+        CreateMap<Approver, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.ApprovalComment));
+
+        CreateMap<ApprovalRecord, ApprovalRecordDto>();
+        CreateMap<ApprovalRecordCreateDto, ApprovalRecord>();
+        CreateMap<ApprovalRecordUpdateDto, ApprovalRecord>();
+        CreateMap<ApprovalRecordWithNavigationProperties, ApprovalRecordWithNavigationPropertiesDto>();
+
+        CreateMap<LeaveSchool, LeaveSchoolDto>();
+        CreateMap<LeaveSchoolCreateDto, LeaveSchool>();
+        CreateMap<LeaveSchoolUpdateDto, LeaveSchool>();
+        CreateMap<LeaveSchoolWithNavigationProperties, LeaveSchoolWithNavigationPropertiesDto>();
     }
 }

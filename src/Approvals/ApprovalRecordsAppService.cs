@@ -45,6 +45,7 @@ namespace Zaltavan.School.Approvals
                 // One user query per row, so a page of N records makes N extra round trips.
                 // FirstOrDefaultAsync yields null for an unknown id, and the mapped AppUser is
                 // then null.
+                if (item.Approver == null) continue;
                 var approver = await _appUserRepository.FirstOrDefaultAsync(e => e.Id == item.Approver.ApproverId);
 
                 item.AppUser = ObjectMapper.Map<Volo.Abp.Identity.IdentityUser, Volo.Abp.Identity.IdentityUserDto>(approver);

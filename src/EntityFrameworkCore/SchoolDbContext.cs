@@ -4,6 +4,7 @@ using Volo.Abp.Identity;
 using Volo.CmsKit.EntityFrameworkCore;
 using Volo.CmsKit.Tags;
 using Zaltavan.School.Ages;
+using Zaltavan.School.Approvals;
 using Zaltavan.School.Attachments;
 using Zaltavan.School.Comments;
 using Zaltavan.School.Contacts;
@@ -61,6 +62,11 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<Follow> Follows { get; set; }
     public DbSet<Comment> Comments { get; set; }
     public DbSet<ContactPerson> ContactPersons { get; set; }
+    public DbSet<Leave> Leaves { get; set; }
+    public DbSet<LeaveChange> LeaveChanges { get; set; }
+    public DbSet<Approver> Approvers { get; set; }
+    public DbSet<ApprovalRecord> ApprovalRecords { get; set; }
+    public DbSet<LeaveSchool> LeaveSchools { get; set; }
 
     public SchoolDbContext(DbContextOptions<SchoolDbContext> options) : base(options)
     {

@@ -1,0 +1,12 @@
+using System;
+
+namespace Zaltavan.School.Approvals
+{
+    public class ApprovalRecordUpdateDto
+    {
+        public string Record { get; set; }
+        public string Comment { get; set; }
+        public Guid ApprovalId { get; set; }
+        public Guid ApproverId { get; set; }
+    }
+}

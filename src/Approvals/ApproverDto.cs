@@ -1,0 +1,15 @@
+using System;
+using Volo.Abp.Application.Dtos;
+
+namespace Zaltavan.School.Approvals
+{
+    public class ApproverDto : EntityDto<Guid>
+    {
+        public ApprovalType ApprovalType { get; set; }
+        public ApprovalStatus ApprovalState { get; set; }
+        public string ApprovalComment { get; set; }
+        public string ApprovalRecord { get; set; }
+        public Guid ApprovalId { get; set; }
+        public Guid ApproverId { get; set; }
+    }
+}

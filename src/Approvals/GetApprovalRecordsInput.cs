@@ -1,0 +1,14 @@
+using System;
+using Volo.Abp.Application.Dtos;
+
+namespace Zaltavan.School.Approvals
+{
+    public class GetApprovalRecordsInput : PagedAndSortedResultRequestDto
+    {
+        public string FilterText { get; set; }
+        public string Record { get; set; }
+        public string Comment { get; set; }
+        public Guid? ApprovalId { get; set; }
+        public Guid? ApproverId { get; set; }
+    }
+}

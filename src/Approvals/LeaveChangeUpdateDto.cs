@@ -1,0 +1,13 @@
+using System;
+
+namespace Zaltavan.School.Approvals
+{
+    public class LeaveChangeUpdateDto
+    {
+        public LeaveStatus LeaveState { get; set; }
+        public LeaveChangeReason LeaveChangeReason { get; set; }
+        public DateTime ChangeTime { get; set; }
+        public Guid? OperatorUserId { get; set; }
+        public Guid LeaveId { get; set; }
+    }
+}
