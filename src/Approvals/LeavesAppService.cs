@@ -311,6 +311,7 @@ namespace Zaltavan.School.Approvals
                                 .Where(s => s.AppUserId == applicantId);
                         var student = await AsyncExecuter.FirstOrDefaultAsync(studentQueryable);
                         var leave = ObjectMapper.Map<LeaveBulkCreateDto, Leave>(input);
+                        leave.Id = GuidGenerator.Create();
                         leave.ApplicantId = applicantId;
                         leave.TenantId = CurrentTenant.Id;
 

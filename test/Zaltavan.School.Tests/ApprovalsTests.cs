@@ -3,9 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
-using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.Application.Dtos;
-using Volo.Abp.Domain.Repositories;
 using Xunit;
 using Zaltavan.School.Approvals;
 using Zaltavan.School.Shared;
@@ -72,16 +70,17 @@ public class ApprovalsTests(SchoolApiFactory factory)
     {
         const string url = "api/app/leave-changes";
         var client = factory.Client();
-        var leave = new Leave { Id = Guid.NewGuid(), Number = "lch-0001", BeginTime = DateTime.Now, EndTime = DateTime.Now.AddHours(2) };
-        await factory.InScopeAsync(sp => sp.GetRequiredService<IRepository<Leave, Guid>>().InsertAsync(leave));
+        var applicant = await FollowsTests.UserAsync(factory, "lch-pupil");
+        var leave = await (await client.PostAsJsonAsync("api/app/leaves", new LeaveCreateDto { ApplicantId = applicant, BeginTime = DateTime.Now.AddDays(3), EndTime = DateTime.Now.AddDays(4) })).Content.ReadFromJsonAsync<LeaveDto>();
         var gone = await (await client.PostAsJsonAsync(url, new LeaveChangeCreateDto { LeaveState = LeaveStatus.Leaved, LeaveChangeReason = LeaveChangeReason.Leaved, ChangeTime = DateTime.Now, LeaveId = leave.Id })).Content.ReadFromJsonAsync<LeaveChangeDto>();
         await client.PostAsJsonAsync(url, new LeaveChangeCreateDto { LeaveState = LeaveStatus.Returned, LeaveChangeReason = LeaveChangeReason.Returned, ChangeTime = DateTime.Now.AddHours(1), LeaveId = leave.Id });
         Assert.Contains("The Leave field is required.", await RefusedAsync(await client.PostAsJsonAsync(url, new LeaveChangeCreateDto())));
 
         var back = Assert.Single((await client.GetFromJsonAsync<PagedResultDto<LeaveChangeWithNavigationPropertiesDto>>($"{url}?leaveId={leave.Id}&leaveState=20&leaveChangeReason=2")).Items);
-        Assert.Equal("lch-0001", back.Leave.Number);
-        Assert.Equal(2, (await client.GetFromJsonAsync<PagedResultDto<LeaveChangeWithNavigationPropertiesDto>>($"{url}?filterText=lch-0001")).TotalCount);
-        Assert.Equal(leave.Id, Assert.Single((await client.GetFromJsonAsync<PagedResultDto<LookupDto<Guid>>>($"{url}/leave-lookup?filter=lch-")).Items).Id);
+        Assert.Equal(leave.Number, back.Leave.Number);
+        var all = await client.GetFromJsonAsync<PagedResultDto<LeaveChangeWithNavigationPropertiesDto>>($"{url}?filterText={leave.Number}&sorting=LeaveChange.ChangeTime");
+        Assert.Equal([LeaveChangeReason.NewLeave, LeaveChangeReason.Leaved, LeaveChangeReason.Returned], all.Items.Select(x => x.LeaveChange.LeaveChangeReason));
+        Assert.Equal(leave.Id, Assert.Single((await client.GetFromJsonAsync<PagedResultDto<LookupDto<Guid>>>($"{url}/leave-lookup?filter={leave.Number}")).Items).Id);
 
         await client.PutAsJsonAsync($"{url}/{gone.Id}", new LeaveChangeUpdateDto { LeaveState = LeaveStatus.Overdue, LeaveChangeReason = LeaveChangeReason.Leaved, ChangeTime = gone.ChangeTime, LeaveId = leave.Id });
         Assert.Equal(LeaveStatus.Overdue, (await client.GetFromJsonAsync<LeaveChangeWithNavigationPropertiesDto>($"{url}/with-navigation-properties/{gone.Id}")).LeaveChange.LeaveState);
