@@ -141,7 +141,7 @@ namespace Zaltavan.School.Approvals
             string[] sectionList1 = descriptionSection1.Split("\r\n");
             // The random index chooses which configured line fills the last placeholder, so
             // wording varies per call.
-            int radomVal = RandomHelper.GetRandom(sectionList1.Length - 1);
+            int radomVal = RandomHelper.GetRandom(sectionList1.Length);
             string descriptionRandom2 = sectionList1[radomVal];
             // The placeholder receives begin date, checkout date, whole days and whole hours, then
             // the chosen line. Convert.ToInt32 rounds to nearest, with ties to even, rather than
@@ -149,7 +149,7 @@ namespace Zaltavan.School.Approvals
             result.Description1 = L["LeaveSchoolDescription1PlaceHolder", beginTime.ToString("D"), result.LeaveSchool.CheckoutTime.ToString("D"), Convert.ToInt32(timeSpan.TotalDays), Convert.ToInt32(timeSpan.TotalHours), descriptionRandom2];
 
             string[] sectionList2 = descriptionSection2.Split("\r\n");
-            radomVal = RandomHelper.GetRandom(sectionList2.Length - 1);
+            radomVal = RandomHelper.GetRandom(sectionList2.Length);
             string descriptionRandom4 = sectionList2[radomVal];
             // Description2 is the randomly chosen line by itself, with no formatting applied.
             result.Description2 = descriptionRandom4;
@@ -434,7 +434,7 @@ namespace Zaltavan.School.Approvals
                 , UserId= student?.AppUserId
                 , Number = leaveSchool.Number
                 , LeaveSchoolType = leaveSchool.LeaveSchoolType
-                , LeaveTypeLocalizedName = L["Enum:LeaveSchoolType." + ((int)leaveSchool.LeaveSchoolType).ToString()]
+                , LeaveTypeLocalizedName = L["Enum:LeaveSchoolType." + leaveSchool.LeaveSchoolType.ToString()]
                 , Reason = leaveSchool.Reason
                 , CheckoutTime = leaveSchool.CheckoutTime
                 , IsSetLoginUserInactive = input.IsSetLoginUserInactive

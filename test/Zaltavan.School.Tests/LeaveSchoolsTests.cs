@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Threading.Tasks;
+using Microsoft.Extensions.DependencyInjection;
+using Volo.Abp.Application.Dtos;
+using Volo.Abp.Domain.Repositories;
+using Xunit;
+using Zaltavan.School.Approvals;
+using Zaltavan.School.Shared;
+using Zaltavan.School.Students;
+using Zaltavan.School.Terms;
+
+namespace Zaltavan.School.Tests;
+
+[Collection("api")]
+public class LeaveSchoolsTests(SchoolApiFactory factory)
+{
+    private const string Url = "api/app/leave-schools";
+    private readonly HttpClient _client = factory.Client();
+
+    private async Task<Guid> StudentAsync(string fullName)
+    {
+        var term = new Term { Id = Guid.NewGuid(), Name = fullName + " term", DisplayName = "高三" };
+        var student = new Student { Id = Guid.NewGuid(), FullName = fullName, CheckInDate = new DateTime(2021, 9, 1), SerialNumber = "S-" + fullName, Remark = "Class 3", TermId = term.Id };
+        await factory.InScopeAsync(async sp =>
+        {
+            await sp.GetRequiredService<IRepository<Term, Guid>>().InsertAsync(term);
+            await sp.GetRequiredService<IRepository<Student, Guid>>().InsertAsync(student);
+        });
+        return student.Id;
+    }
+
+    private async Task<string[]> ApproversAsync(Guid id) =>
+        [.. (await _client.GetFromJsonAsync<PagedResultDto<ApproverWithNavigationPropertiesDto>>($"api/app/approvers?approvalId={id}&approvalType=1&approvalState=1")).Items.Select(x => x.AppUser.UserName).Order()];
+
+    [Fact]
+    public async Task A_leave_from_school_is_registered_once_viewed_with_descriptions_edited_and_deleted_with_its_approvals()
+    {
+        var student = await StudentAsync("lsc-Gao Wei");
+        var (t1, t2, t3) = (await FollowsTests.UserAsync(factory, "lsc-t1"), await FollowsTests.UserAsync(factory, "lsc-t2"), await FollowsTests.UserAsync(factory, "lsc-t3"));
+        var input = new LeaveSchoolCreateDto { StudentId = student, CheckoutTime = new DateTime(2024, 6, 30), Reason = "lsc-graduated", ApproverUserIds = [t1, t2] };
+        var created = await (await _client.PostAsJsonAsync(Url, input)).Content.ReadFromJsonAsync<LeaveSchoolDto>();
+        Assert.Matches($"^{DateTime.Now:yyyyMMdd}\\d{{4}}$", created.Number);
+        Assert.Matches("^[1-9]\\d{5}$", created.CheckCode);
+        Assert.Equal(["lsc-t1", "lsc-t2"], await ApproversAsync(created.Id));
+        Assert.Equal(2, (await _client.GetFromJsonAsync<PagedResultDto<ApprovalRecordDto>>($"api/app/approval-records?approvalId={created.Id}&comment=Agreed")).TotalCount);
+
+        foreach (var refused in new[] { input, new LeaveSchoolCreateDto() })
+        {
+            var response = await _client.PostAsJsonAsync(Url, refused);
+            Assert.Equal(HttpStatusCode.Forbidden, response.StatusCode);
+            Assert.Contains(refused.StudentId == student ? "This student has already left school." : "The Student field is required.", await response.Content.ReadAsStringAsync());
+        }
+
+        var listed = Assert.Single((await _client.GetFromJsonAsync<PagedResultDto<LeaveSchoolWithNavigationPropertiesDto>>($"{Url}?studentId={student}&leaveSchoolType=0&filterText=lsc-grad")).Items);
+        Assert.Equal(("lsc-Gao Wei", created.Number), (listed.Student.FullName, listed.LeaveSchool.Number));
+        var seen = new HashSet<string>();
+        for (var i = 0; i < 20; i++)
+        {
+            var view = await _client.GetFromJsonAsync<LeaveSchoolWithNavigationPropertiesDto>($"{Url}/with-navigation-properties/{created.Id}");
+            Assert.StartsWith($"From {new DateTime(2021, 9, 1):D} to {new DateTime(2024, 6, 30):D}: 1033 days, 24792 hours with us. ", view.Description1);
+            seen.Add(view.Description2);
+        }
+        Assert.Equal(["Keep learning.", "Stay in touch."], seen.Order());
+        Assert.Equal(student, Assert.Single((await _client.GetFromJsonAsync<PagedResultDto<LookupDto<Guid>>>($"{Url}/student-lookup?filter=lsc-Gao")).Items).Id);
+        Assert.Equal(["lsc-t1", "lsc-t2", "lsc-t3"], (await _client.GetFromJsonAsync<PagedResultDto<LookupDto<Guid>>>($"{Url}/app-user-lookup?filter=lsc-t")).Items.Select(x => x.DisplayName).Order());
+
+        var updated = await (await _client.PutAsJsonAsync($"{Url}/{created.Id}", new LeaveSchoolUpdateDto { StudentId = student, LeaveSchoolType = LeaveSchoolType.Transfer, CheckoutTime = new DateTime(2024, 7, 1), Reason = "lsc-moved", ApproverUserIds = [t2, t3] })).Content.ReadFromJsonAsync<LeaveSchoolDto>();
+        Assert.Equal((LeaveSchoolType.Transfer, "lsc-moved", created.Number, created.CheckCode), (updated.LeaveSchoolType, updated.Reason, updated.Number, updated.CheckCode));
+        Assert.Equal(["lsc-t2", "lsc-t3"], await ApproversAsync(created.Id));
+
+        await _client.DeleteAsync($"{Url}/{created.Id}");
+        Assert.Equal(HttpStatusCode.NotFound, (await _client.GetAsync($"{Url}/{created.Id}")).StatusCode);
+        Assert.Empty(await ApproversAsync(created.Id));
+        Assert.Equal(0, (await _client.GetFromJsonAsync<PagedResultDto<ApprovalRecordDto>>($"api/app/approval-records?approvalId={created.Id}")).TotalCount);
+    }
+}
