@@ -1,16 +1,21 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Domain.Repositories;
 using Xunit;
 using Zaltavan.School.Approvals;
 using Zaltavan.School.Shared;
+using Zaltavan.School.Storage;
 using Zaltavan.School.Students;
 using Zaltavan.School.Terms;
 
@@ -77,5 +82,46 @@ public class LeaveSchoolsTests(SchoolApiFactory factory)
         Assert.Equal(HttpStatusCode.NotFound, (await _client.GetAsync($"{Url}/{created.Id}")).StatusCode);
         Assert.Empty(await ApproversAsync(created.Id));
         Assert.Equal(0, (await _client.GetFromJsonAsync<PagedResultDto<ApprovalRecordDto>>($"api/app/approval-records?approvalId={created.Id}")).TotalCount);
+    }
+
+    [Fact]
+    public async Task Certificates_of_a_leave_from_school_are_drawn_per_type_downloaded_and_written_to_the_images_folder()
+    {
+        var student = await StudentAsync("lsc-Li Na");
+        await _client.PostAsJsonAsync(Url, new LeaveSchoolCreateDto { StudentId = student, CheckoutTime = new DateTime(2024, 6, 30) });
+        var images = factory.Services.GetRequiredService<IOptions<AppFolderOptions>>().Value.ImagesFolder;
+
+        // Pixels changed from the blank background in the middle band (the description) and at the bottom left
+        // (the issue date of a graduation, the serial number of an award).
+        (bool, bool) Drawn(Image<Rgb24> image, string background)
+        {
+            using var blank = Image.Load<Rgb24>(Path.Combine(images, background));
+            int Changed(int x0, int y0, int x1, int y1) => Enumerable.Range(y0, y1 - y0).Sum(y => Enumerable.Range(x0, x1 - x0).Count(x => image[x, y] != blank[x, y]));
+            return (Changed(900, 1000, 2600, 1480) > 2000, Changed(700, 1500, 1800, 1760) > 200);
+        }
+
+        foreach (var (type, background, expected) in new[] { (CertificateType.Graduation, "certificate-graduation-bg.png", (true, true)), (CertificateType.Award, "certificate-award-bg.png", (true, true)), (CertificateType.Others, "certificate-others-bg.png", (true, false)) })
+        {
+            var file = await _client.GetFromJsonAsync<FileDto>($"{Url}/certificate?studentId={student}&certificateType={(int)type}&issueDate=2024-07-01");
+            Assert.Equal(("image/png", true), (file.FileType, file.FileName.StartsWith("certificate-lsc-Li Na-")));
+            var download = await _client.GetAsync($"api/app/temp-files/stream?fileName={file.FileName}&fileType={file.FileType}&fileToken={file.FileToken}");
+            using var image = Image.Load<Rgb24>(await download.Content.ReadAsByteArrayAsync());
+            Assert.Equal(expected, Drawn(image, background));
+        }
+
+        var batch = "lsc-batch-" + Guid.NewGuid().ToString("N");
+        var written = await (await _client.PostAsJsonAsync($"{Url}/certificate", new CreateCertificateInput { StudentId = student, CertificateType = CertificateType.Award, ZipFileName = batch })).Content.ReadFromJsonAsync<FileDto>();
+        var folder = Path.Combine(images, "certificates", "host", batch);
+        try
+        {
+            var path = Path.Combine(folder, DateTime.Now.ToString("yyyy-MM-dd"), written.FileName);
+            Assert.StartsWith("lsc-Li Na-Class 3-", written.FileName);
+            using var image = Image.Load<Rgb24>(path);
+            Assert.Equal((true, true), Drawn(image, "certificate-award-bg.png"));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
     }
 }
