@@ -4,6 +4,7 @@ using Volo.Abp.Identity;
 using Volo.CmsKit.Tags;
 using Zaltavan.FM.FiscalYears;
 using Zaltavan.School.Ages;
+using Zaltavan.School.Approvals;
 using Zaltavan.School.Attachments;
 using Zaltavan.School.Comments;
 using Zaltavan.School.SchoolGrades;
@@ -189,5 +190,32 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<StaffAnnualCostUpdateDto, StaffAnnualCost>();
         CreateMap<StaffAnnualCostWithNavigationProperties, StaffAnnualCostWithNavigationPropertiesDto>();
         CreateMap<FiscalYearDto, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+        CreateMap<Leave, LeaveDto>();
+        CreateMap<LeaveCreateDto, Leave>();
+        CreateMap<LeaveBulkCreateDto, Leave>();
+        CreateMap<LeaveUpdateDto, Leave>();
+        CreateMap<LeaveWithNavigationProperties, LeaveWithNavigationPropertiesDto>();
+        CreateMap<Leave, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Number));
+
+        CreateMap<LeaveChange, LeaveChangeDto>();
+        CreateMap<LeaveChangeCreateDto, LeaveChange>();
+        CreateMap<LeaveChangeUpdateDto, LeaveChange>();
+        CreateMap<LeaveChangeWithNavigationProperties, LeaveChangeWithNavigationPropertiesDto>();
+
+        CreateMap<Approver, ApproverDto>();
+        CreateMap<ApproverCreateDto, Approver>();
+        CreateMap<ApproverUpdateDto, Approver>();
+        CreateMap<ApproverWithNavigationProperties, ApproverWithNavigationPropertiesDto>();
+        CreateMap<Approver, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.ApprovalComment));
+
+        CreateMap<ApprovalRecord, ApprovalRecordDto>();
+        CreateMap<ApprovalRecordCreateDto, ApprovalRecord>();
+        CreateMap<ApprovalRecordUpdateDto, ApprovalRecord>();
+        CreateMap<ApprovalRecordWithNavigationProperties, ApprovalRecordWithNavigationPropertiesDto>();
+
+        CreateMap<LeaveSchool, LeaveSchoolDto>();
+        CreateMap<LeaveSchoolCreateDto, LeaveSchool>();
+        CreateMap<LeaveSchoolUpdateDto, LeaveSchool>();
+        CreateMap<LeaveSchoolWithNavigationProperties, LeaveSchoolWithNavigationPropertiesDto>();
     }
 }

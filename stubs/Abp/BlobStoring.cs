@@ -1,5 +1,5 @@
-// Stand-in for Volo.Abp.BlobStoring: the container name attribute (StaffAnnualCostsAppService imports the namespace;
-// the containers come with the services that store blobs).
+// Stand-in for Volo.Abp.BlobStoring: the container name attribute (StaffAnnualCostsAppService and LeavesAppService
+// import the namespace; the containers come with the services that store blobs).
 using System;
 
 namespace Volo.Abp.BlobStoring
