@@ -127,6 +127,13 @@ public class SchoolApplicationAutoMapperProfile : Profile
 
         CreateMap<Student, StudentDto>();
 
+        CreateMap<StudentClass, StudentClassDto>();
+        CreateMap<StudentClassCreateDto, StudentClass>();
+        CreateMap<StudentClassUpdateDto, StudentClass>();
+        CreateMap<StudentClassHistory, StudentClassHistoryDto>();
+        CreateMap<StudentClassHistoryCreateDto, StudentClassHistory>();
+        CreateMap<StudentClassHistoryUpdateDto, StudentClassHistory>();
+
         CreateMap<RewardPointsHistory, RewardPointsHistoryDto>();
         CreateMap<RewardPointsHistoryCreateDto, RewardPointsHistory>();
         CreateMap<RewardPointsHistoryUpdateDto, RewardPointsHistory>();

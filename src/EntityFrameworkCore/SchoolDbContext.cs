@@ -33,6 +33,8 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<Zaltavan.FM.Charges.ChargeItem> ChargeItems { get; set; }
     public DbSet<Age> Ages { get; set; }
     public DbSet<Student> Students { get; set; }
+    public DbSet<StudentClass> StudentClasses { get; set; }
+    public DbSet<StudentClassHistory> StudentClassHistories { get; set; }
     public DbSet<SchoolGrade> SchoolGrades { get; set; }
     public DbSet<Attachment> Attachments { get; set; }
     public DbSet<Tag> Tags { get; set; }

@@ -1,0 +1,6 @@
+namespace Zaltavan.School.Students;
+
+public enum StudentClassChangeType
+{
+    Enroll
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Zaltavan.School.Students;
+
+public class StudentClassUpdateDto
+{
+    public Guid StudentId { get; set; }
+    public Guid ClassId { get; set; }
+    public bool IsMajor { get; set; }
+    public DateTime CheckInDate { get; set; }
+    public string CheckInReason { get; set; }
+    public DateTime? CheckOutDate { get; set; }
+    public string CheckOutReason { get; set; }
+    public string Description { get; set; }
+    public bool IsActive { get; set; }
+    public int DisplayOrder { get; set; }
+}
