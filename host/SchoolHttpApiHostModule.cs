@@ -8,6 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Volo.Abp;
 using Volo.Abp.AspNetCore.Mvc;
+using Volo.Abp.BlobStoring;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Identity;
 using Volo.Abp.Modularity;
@@ -31,6 +32,7 @@ public class SchoolHttpApiHostModule : AbpModule
             var senseLinkUri = sp.GetRequiredService<IConfiguration>()["SenseLink:BaseAddress"];
             client.BaseAddress = string.IsNullOrEmpty(senseLinkUri) ? null : new Uri(senseLinkUri);
         });
+        context.Services.AddTransient(typeof(IBlobContainer<>), typeof(FileSystemBlobContainer<>));
         context.Services.AddOptions<AppFolderOptions>().Bind(configuration.GetSection("AppFolder")).PostConfigure<IHostEnvironment>((options, environment) =>
         {
             options.ImagesFolder = Path.Combine(environment.ContentRootPath, options.ImagesFolder);

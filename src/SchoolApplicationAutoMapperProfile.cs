@@ -3,6 +3,7 @@ using AutoMapper;
 using Volo.Abp.Identity;
 using Volo.CmsKit.Tags;
 using Zaltavan.School.Ages;
+using Zaltavan.School.AppFileDescriptors;
 using Zaltavan.School.Approvals;
 using Zaltavan.School.Attachments;
 using Zaltavan.School.Comments;
@@ -127,6 +128,16 @@ public class SchoolApplicationAutoMapperProfile : Profile
         CreateMap<BunkWithNavigationProperties, BunkWithNavigationPropertiesDto>();
 
         CreateMap<Student, StudentDto>();
+        CreateMap<StudentCreateDto, Student>();
+        CreateMap<StudentUpdateDto, Student>();
+        CreateMap<StudentWithNavigationProperties, StudentWithNavigationPropertiesDto>();
+        CreateMap<AppFileDescriptor, AppFileDescriptorDto>();
+        CreateMap<Term, LookupDto<Guid>>();
+        CreateMap<Grade, LookupDto<Guid>>();
+        CreateMap<ContactWay, LookupDto<Guid>>();
+        CreateMap<SchoolUnit, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+        CreateMap<Age, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
+        CreateMap<SchoolGrade, LookupDto<Guid>>().ForMember(d => d.DisplayName, o => o.MapFrom(s => s.Name));
 
         CreateMap<StudentClass, StudentClassDto>();
         CreateMap<StudentClassCreateDto, StudentClass>();

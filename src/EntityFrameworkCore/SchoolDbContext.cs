@@ -4,6 +4,7 @@ using Volo.Abp.Identity;
 using Volo.CmsKit.EntityFrameworkCore;
 using Volo.CmsKit.Tags;
 using Zaltavan.School.Ages;
+using Zaltavan.School.AppFileDescriptors;
 using Zaltavan.School.Approvals;
 using Zaltavan.School.Attachments;
 using Zaltavan.School.Comments;
@@ -36,6 +37,7 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
     public DbSet<Student> Students { get; set; }
     public DbSet<StudentClass> StudentClasses { get; set; }
     public DbSet<StudentClassHistory> StudentClassHistories { get; set; }
+    public DbSet<AppFileDescriptor> AppFileDescriptors { get; set; }
     public DbSet<SchoolGrade> SchoolGrades { get; set; }
     public DbSet<Attachment> Attachments { get; set; }
     public DbSet<Tag> Tags { get; set; }
@@ -103,6 +105,11 @@ public class SchoolDbContext : AbpDbContext<SchoolDbContext>
         builder.Entity<Building>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<Room>(b => b.Property(x => x.Name).IsRequired());
         builder.Entity<Comment>(b => b.Property(x => x.Content).IsRequired());
+        builder.Entity<Student>(b =>
+        {
+            b.Property(x => x.RegisteredResidence).HasMaxLength(StudentConsts.RegisteredResidenceMaxLength);
+            b.Property(x => x.Remark).HasMaxLength(StudentConsts.RemarkMaxLength);
+        });
         builder.Entity<ContactPerson>(b =>
         {
             b.Property(x => x.FullName).IsRequired();

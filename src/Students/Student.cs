@@ -31,5 +31,11 @@ namespace Zaltavan.School.Students
         public virtual Guid? GradeId { get; set; }
         public virtual Guid? ClassId { get; set; }
         public virtual Guid? SchoolUnitId { get; set; }
+        public virtual string ProfessionalCourseAppraisal { get; set; }
+        public virtual string LiteracyCourseAppraisal { get; set; }
+        public virtual int ProcessState { get; set; }
+        public virtual Guid? ContactWayId { get; set; }
+        public virtual Guid? AgeId { get; set; }
+        public virtual Guid? SchoolGradeId { get; set; }
     }
 }

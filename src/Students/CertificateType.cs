@@ -1,0 +1,8 @@
+namespace Zaltavan.School.Students;
+
+public enum CertificateType
+{
+    Graduation,
+    ProgressAward,
+    Other
+}

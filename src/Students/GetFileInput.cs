@@ -1,0 +1,9 @@
+using System;
+
+namespace Zaltavan.School.Students;
+
+public class GetFileInput
+{
+    public string DownloadToken { get; set; }
+    public Guid FileId { get; set; }
+}

@@ -1,0 +1,8 @@
+using System.IO;
+
+namespace Zaltavan.School.Students;
+
+public class ImportFileInput
+{
+    public Stream Content { get; set; }
+}

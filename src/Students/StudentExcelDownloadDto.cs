@@ -1,0 +1,6 @@
+namespace Zaltavan.School.Students;
+
+public class StudentExcelDownloadDto
+{
+    public string DownloadToken { get; set; }
+}
