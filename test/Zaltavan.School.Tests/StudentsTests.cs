@@ -13,7 +13,9 @@ using Volo.Abp.Identity;
 using Volo.CmsKit.Tags;
 using Xunit;
 using Zaltavan.School.Ages;
+using Zaltavan.School.AppFileDescriptors;
 using Zaltavan.School.Approvals;
+using Zaltavan.School.Attachments;
 using Zaltavan.School.Bunks;
 using Zaltavan.School.Classes;
 using Zaltavan.School.Contacts;
@@ -26,6 +28,7 @@ using Zaltavan.School.Schools;
 using Zaltavan.School.Shared;
 using Zaltavan.School.Students;
 using Zaltavan.School.Terms;
+using File = EasyAbp.FileManagement.Files.File;
 
 namespace Zaltavan.School.Tests;
 
@@ -119,7 +122,7 @@ public class StudentsTests(SchoolApiFactory factory)
         var bunk = await PostAsync<BunkDto>("api/app/bunks", new BunkCreateDto { Number = "1", Name = "stl-301-1", RoomId = room.Id });
         var wang = await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "stl-Wang", PhoneNumber = "13600000011", IsCreateUser = true, DormitoryRoomId = room.Id, BunkId = bunk.Id });
         var zhao = await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "stl-Zhao", State = StudentStatus.UnCheckOut });
-        await _client.PostAsJsonAsync("api/app/contact-persons", new ContactPersonCreateDto { FullName = "stl-Father", PhoneNumber = "13600000012", StudentId = wang.Id });
+        await _client.PostAsJsonAsync("api/app/contact-persons", new ContactPersonCreateDto { FullName = "stl-Father", PhoneNumber = "13655500012", StudentId = wang.Id });
         await _client.PostAsJsonAsync("api/app/referrals", new ReferralCreateDto { KeyResult = "stl-ref", StudentId = wang.Id, AppUserId = wang.AppUserId });
         var tag = new Tag(Guid.NewGuid(), "Student", "stl-vip");
         await InsertAsync(tag, new EntityTag(tag.Id, zhao.Id.ToString()), new LeaveSchool { Number = "stl-out", StudentId = zhao.Id, CheckoutTime = new DateTime(2025, 6, 30) },
@@ -164,5 +167,57 @@ public class StudentsTests(SchoolApiFactory factory)
 
         Assert.True((await GetAsync<StudentClassDto>($"{Url}/{a.Id}/classes/{cls}")).IsMajor);
         Assert.Equal((true, false), (await GetAsync<bool>($"{Url}/{a.Id}/is-in-class/{cls}"), await GetAsync<bool>($"{Url}/{a.Id}/is-in-class/{other}")));
+    }
+
+    [Fact]
+    public async Task Students_and_their_contact_persons_export_to_excel()
+    {
+        var sun = await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "exp-Sun", Gender = Gender.Female, ClassId = await ClassAsync("exp-class") });
+        await _client.PostAsJsonAsync("api/app/contact-persons", new ContactPersonCreateDto { FullName = "exp-Mother", PhoneNumber = "13655500022", StudentId = sun.Id });
+        static string Cells(IDictionary<string, object> row, params string[] columns) => string.Join("|", columns.Select(c => row[c]));
+        var student = Assert.Single(await ExcelRowsAsync(await GetAsync<FileDto>($"{Url}/as-excel-file?filterText=exp-")));
+        Assert.Equal("exp-Sun|Female|exp-class|exp-class", Cells(student, "Full name", "Gender", "Major class", "Classes"));
+        var contact = Assert.Single(await ExcelRowsAsync(await GetAsync<FileDto>($"{Url}/contact-persons-as-excel-file?filterText=exp-")));
+        Assert.Equal("exp-Mother|exp-Sun", Cells(contact, "Full name", "Student name"));
+    }
+
+    [Fact]
+    public async Task Students_are_imported_from_the_filled_in_sample_excel_file_and_from_a_list()
+    {
+        var anonymous = factory.Client(null);
+        var token = (await GetAsync<DownloadTokenResultDto>($"{Url}/download-token")).Token;
+        var rows = new System.IO.MemoryStream(await anonymous.GetByteArrayAsync($"{Url}/import-sample-excel-file?downloadToken={token}")).Query<StudentExcelDto>().ToList();
+        Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.GetAsync($"{Url}/import-sample-excel-file?downloadToken=wrong")).StatusCode);
+        rows[0].FullName = "imp-Qian";
+        rows.Add(new StudentExcelDto { FullName = "imp-Sun", Gender = Gender.Female, Remark = new string('x', 300) });
+        var excel = new System.IO.MemoryStream();
+        excel.SaveAs(rows);
+        var form = new MultipartFormDataContent { { new ByteArrayContent(excel.ToArray()), "file", "students.xlsx" } };
+        Assert.Equal(2, await (await _client.PostAsync($"{Url}/excel-import", form)).Content.ReadFromJsonAsync<int>());
+        Assert.Equal(2, await PostAsync<int>($"{Url}/import", new[] { new StudentCreateDto { FullName = "imp-Li" }, new StudentCreateDto { FullName = "imp-Zhou" } }));
+
+        var imported = (await GetAsync<PagedResultDto<StudentWithNavigationPropertiesDto>>($"{Url}?filterText=imp-&sorting=Student.FullName")).Items;
+        Assert.Equal(["imp-Li", "imp-Qian", "imp-Sun", "imp-Zhou"], imported.Select(x => x.Student.FullName));
+        Assert.Equal((Gender.Female, 256), (imported[2].Student.Gender, imported[2].Student.Remark.Length));
+    }
+
+    [Fact]
+    public async Task Files_are_uploaded_downloaded_by_a_token_and_attached()
+    {
+        var content = new ByteArrayContent([1, 2, 3]);
+        content.Headers.ContentType = new("text/plain");
+        var uploaded = await (await _client.PostAsync($"{Url}/file", new MultipartFormDataContent { { content, "input", "note.txt" } })).Content.ReadFromJsonAsync<AppFileDescriptorDto>();
+        var token = (await GetAsync<DownloadTokenResultDto>($"{Url}/download-token")).Token;
+        var anonymous = factory.Client(null);
+        var file = await anonymous.GetAsync($"{Url}/file?downloadToken={token}&fileId={uploaded.Id}");
+        Assert.Equal(("note.txt", "text/plain"), (file.Content.Headers.ContentDisposition.FileName, file.Content.Headers.ContentType.MediaType));
+        Assert.Equal([1, 2, 3], await file.Content.ReadAsByteArrayAsync());
+        Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.GetAsync($"{Url}/file?downloadToken=wrong&fileId={uploaded.Id}")).StatusCode);
+
+        var (report, photo) = (new File { FileName = "report.pdf", MimeType = "application/pdf" }, new File { FileName = "photo.png", MimeType = "image/png" });
+        await InsertAsync(report, photo);
+        var student = await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "att-Zhou", FileIds = [report.Id] });
+        var attached = await PostAsync<List<AttachmentDto>>($"{Url}/attachments", new AttachmentCreateBulkDto { EntityId = student.Id, FileIds = [photo.Id] });
+        Assert.Equal(["photo.png", "report.pdf"], attached.Select(a => a.Name).Order());
     }
 }
