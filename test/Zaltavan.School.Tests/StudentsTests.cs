@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -7,6 +8,7 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 using MiniExcelLibs;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Identity;
@@ -26,9 +28,12 @@ using Zaltavan.School.Rooms;
 using Zaltavan.School.SchoolGrades;
 using Zaltavan.School.Schools;
 using Zaltavan.School.Shared;
+using Zaltavan.School.Storage;
 using Zaltavan.School.Students;
 using Zaltavan.School.Terms;
 using File = EasyAbp.FileManagement.Files.File;
+using CertificateType = Zaltavan.School.Students.CertificateType;
+using CreateCertificateInput = Zaltavan.School.Students.CreateCertificateInput;
 
 namespace Zaltavan.School.Tests;
 
@@ -97,6 +102,7 @@ public class StudentsTests(SchoolApiFactory factory)
         var (math, art, music) = (await ClassAsync("stu-math"), await ClassAsync("stu-art"), await ClassAsync("stu-music"));
         var li = await PostAsync<StudentDto>(Url, new StudentCreateDto { Surname = "Li", Name = "Lei", FullName = "stu-Li Lei", PhoneNumber = "13600000001", ClassId = math, IsCreateUser = true });
         Assert.Equal(li.Id, (await GetAsync<StudentDto>($"{Url}/by-user/{li.AppUserId}")).Id);
+        Assert.Equal("Username '13600000001' is already taken.", await RefusedAsync(await _client.PostAsJsonAsync(Url, new StudentCreateDto { FullName = "stu-Li Two", PhoneNumber = "13600000001", IsCreateUser = true })));
         var listed = Assert.Single((await GetAsync<PagedResultDto<StudentWithNavigationPropertiesDto>>($"{Url}?filterText=stu-Li")).Items);
         Assert.Equal((10, "stu-math", true), (listed.PointsBalance, Assert.Single(listed.StudentClasses).ClassName, listed.StudentClasses[0].IsMajor));
         var history = Assert.Single((await GetAsync<PagedResultDto<StudentClassHistoryDto>>($"api/app/student-class-histories?studentId={li.Id}")).Items);
@@ -105,12 +111,15 @@ public class StudentsTests(SchoolApiFactory factory)
         await _client.PostAsJsonAsync("api/app/student-classes", new StudentClassCreateDto { StudentId = li.Id, ClassId = art, IsMajor = true, IsActive = true });
         var edit = new StudentUpdateDto { Surname = "Li", Name = "Lei", FullName = "stu-Li Lei", PhoneNumber = "13600000002", AppUserId = li.AppUserId, AssignedClassIds = [math, art], ConcurrencyStamp = li.ConcurrencyStamp };
         Assert.Equal("A student can have only one major class.", await RefusedAsync(await _client.PutAsJsonAsync($"{Url}/{li.Id}", edit)));
-        (edit.AssignedClassIds, edit.CancelledClassIds) = ([math, music], [art]);
-        Assert.Equal(math, (await (await _client.PutAsJsonAsync($"{Url}/{li.Id}", edit)).Content.ReadFromJsonAsync<StudentDto>()).ClassId);
+        (edit.AssignedClassIds, edit.CancelledClassIds, edit.SerialNumber, edit.Gender) = ([math, music], [art], "stu-007", Gender.Female);
+        var updated = await (await _client.PutAsJsonAsync($"{Url}/{li.Id}", edit)).Content.ReadFromJsonAsync<StudentDto>();
+        Assert.Equal((math, ""), (updated.ClassId, updated.SerialNumber));
         listed = Assert.Single((await GetAsync<PagedResultDto<StudentWithNavigationPropertiesDto>>($"{Url}?filterText=stu-Li")).Items);
         Assert.Equal(["stu-math", "stu-music"], listed.StudentClasses.Select(c => c.ClassName));
         Assert.Equal("13600000002", (await GetAsync<StudentWithNavigationPropertiesDto>($"{Url}/with-navigation-properties/{li.Id}")).AppUser.UserName);
 
+        var again = await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "stu-Li Again", AppUserId = li.AppUserId });
+        Assert.Equal(again.Id, (await GetAsync<StudentDto>($"{Url}/by-user/{li.AppUserId}")).Id);
         await _client.DeleteAsync($"{Url}/{li.Id}");
         Assert.Equal(HttpStatusCode.NotFound, (await _client.GetAsync($"{Url}/{li.Id}")).StatusCode);
     }
@@ -219,5 +228,30 @@ public class StudentsTests(SchoolApiFactory factory)
         var student = await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "att-Zhou", FileIds = [report.Id] });
         var attached = await PostAsync<List<AttachmentDto>>($"{Url}/attachments", new AttachmentCreateBulkDto { EntityId = student.Id, FileIds = [photo.Id] });
         Assert.Equal(["photo.png", "report.pdf"], attached.Select(a => a.Name).Order());
+    }
+
+    [Fact]
+    public async Task Certificates_are_drawn_for_a_student_zipped_for_a_few_and_made_in_the_background_for_many()
+    {
+        var folder = System.IO.Path.Combine(factory.Services.GetRequiredService<IOptions<AppFolderOptions>>().Value.ImagesFolder, "certificates", "host");
+        var ma = await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "crt-Ma", SerialNumber = "2024001" });
+        var png = await PostAsync<FileDto>($"{Url}/certificate", new CreateCertificateInput { StudentId = ma.Id, CertificateType = CertificateType.ProgressAward, ZipFileName = "crt-one" });
+        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(folder, "crt-one", DateTime.Now.ToString("yyyy-MM-dd"), png.FileName)));
+
+        await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "crt-Niu" });
+        var zip = await PostAsync<FileDto>($"{Url}/certificates", new GetStudentCertificatesInput { FilterText = "crt-", CertificateType = CertificateType.Graduation });
+        var bytes = await _client.GetByteArrayAsync($"api/app/temp-files/stream?fileName={zip.FileName}&fileType={zip.FileType}&fileToken={zip.FileToken}");
+        Assert.Equal(2, new ZipArchive(new System.IO.MemoryStream(bytes)).Entries.Count(e => e.Name.EndsWith(".png")));
+
+        await PostAsync<int>($"{Url}/import", Enumerable.Range(1, 21).Select(i => new StudentCreateDto { FullName = $"crb-{i}" }));
+        var notice = await PostAsync<FileDto>($"{Url}/certificates", new GetStudentCertificatesInput { FilterText = "crb-", CertificateType = CertificateType.Other });
+        Assert.EndsWith(".txt", notice.FileName);
+        var batchZip = System.IO.Path.Combine(folder, System.IO.Path.ChangeExtension(notice.FileName, ".zip"));
+        for (var waited = 0; !System.IO.File.Exists(batchZip) && waited < 300; waited++)
+        {
+            await Task.Delay(1000);
+        }
+
+        Assert.Equal(21, ZipFile.OpenRead(batchZip).Entries.Count(e => e.Name.EndsWith(".png")));
     }
 }
