@@ -19,6 +19,8 @@ using Zaltavan.School.Storage;
 using Zaltavan.School.Students;
 using Zaltavan.School.Terms;
 
+using CertificateType = Zaltavan.School.Approvals.CertificateType;
+using CreateCertificateInput = Zaltavan.School.Approvals.CreateCertificateInput;
 namespace Zaltavan.School.Tests;
 
 [Collection("api")]
