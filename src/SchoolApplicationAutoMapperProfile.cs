@@ -22,7 +22,6 @@ using Zaltavan.School.Buildings;
 using Zaltavan.School.Classes;
 using Zaltavan.School.Grades;
 using Zaltavan.School.Schools;
-using Zaltavan.School.Shared;
 using Zaltavan.School.Terms;
 using Zaltavan.School.Rooms;
 using Zaltavan.School.Bunks;

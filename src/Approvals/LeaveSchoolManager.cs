@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Volo.Abp.Domain.Services;
-using Zaltavan.Core;
+using Zaltavan.School.Shared;
 
 namespace Zaltavan.School.Approvals
 {
@@ -19,12 +19,8 @@ namespace Zaltavan.School.Approvals
         // {yyyyMMdd}{4-digit daily sequence}; deleted records keep their numbers.
         public virtual async Task<string> GetNewSerialNumberAsync(Guid? tenantId)
         {
-            var prefix = Clock.Now.ToString("yyyyMMdd");
-            var numbers = await (await _leaveSchoolRepository.GetQueryableAsync()).IgnoreQueryFilters()
-                .Where(x => x.TenantId == tenantId && x.Number.StartsWith(prefix))
-                .Select(x => x.Number).ToListAsync();
-            var last = numbers.Select(x => int.TryParse(x.Substring(prefix.Length), out var sequence) ? sequence : 0).DefaultIfEmpty().Max();
-            return prefix + CommonHelper.FillZero(last + 1, 4);
+            return await SerialNumberHelper.GetNextAsync((await _leaveSchoolRepository.GetQueryableAsync()).IgnoreQueryFilters()
+                .Where(x => x.TenantId == tenantId).Select(x => x.Number), Clock.Now.ToString("yyyyMMdd"));
         }
 
         public virtual async Task<bool> IsExistingLeaveSchoolAsync(Guid? tenantId, Guid studentId)

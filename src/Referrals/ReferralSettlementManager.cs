@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Domain.Services;
-using Zaltavan.Core;
+using Zaltavan.School.Shared;
 using Zaltavan.FM.Payments;
 
 namespace Zaltavan.School.Referrals;
@@ -33,11 +33,7 @@ public class ReferralSettlementManager : DomainService, IReferralSettlementManag
     public virtual async Task<string> GetNewSerialNumber(Guid? tenantId, Guid? referralCategoryId)
     {
         var code = referralCategoryId.HasValue ? (await _referralCategoryRepository.FirstOrDefaultAsync(x => x.Id == referralCategoryId.Value))?.Code : null;
-        var prefix = (string.IsNullOrWhiteSpace(code) ? "RS" : code.Trim()) + Clock.Now.ToString("yyyyMMdd");
-        var numbers = await (await _referralSettlementRepository.GetQueryableAsync()).IgnoreQueryFilters()
-            .Where(x => x.TenantId == tenantId && x.SettlementNumber.StartsWith(prefix))
-            .Select(x => x.SettlementNumber).ToListAsync();
-        var last = numbers.Select(x => int.TryParse(x.Substring(prefix.Length), out var sequence) ? sequence : 0).DefaultIfEmpty().Max();
-        return prefix + CommonHelper.FillZero(last + 1, 4);
+        return await SerialNumberHelper.GetNextAsync((await _referralSettlementRepository.GetQueryableAsync()).IgnoreQueryFilters()
+            .Where(x => x.TenantId == tenantId).Select(x => x.SettlementNumber), (string.IsNullOrWhiteSpace(code) ? "RS" : code.Trim()) + Clock.Now.ToString("yyyyMMdd"));
     }
 }

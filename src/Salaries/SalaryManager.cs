@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Domain.Services;
-using Zaltavan.Core;
+using Zaltavan.School.Shared;
 
 namespace Zaltavan.School.Salaries;
 
@@ -20,12 +20,7 @@ public class SalaryManager : DomainService, ISalaryManager
     // "SA" + yyyyMMdd + a 4-digit counter of the day; deleted salaries keep their numbers, since the ledger matches on them.
     public virtual async Task<string> GetNewSerialNumber(Guid? tenantId)
     {
-        var prefix = "SA" + Clock.Now.ToString("yyyyMMdd");
-        var last = await (await _salaryRepository.GetQueryableAsync()).IgnoreQueryFilters()
-            .Where(x => x.TenantId == tenantId && x.SerialNumber.StartsWith(prefix))
-            .OrderByDescending(x => x.SerialNumber)
-            .Select(x => x.SerialNumber)
-            .FirstOrDefaultAsync();
-        return prefix + CommonHelper.FillZero(last == null ? 1 : int.Parse(last.Substring(prefix.Length)) + 1, 4);
+        return await SerialNumberHelper.GetNextAsync((await _salaryRepository.GetQueryableAsync()).IgnoreQueryFilters()
+            .Where(x => x.TenantId == tenantId).Select(x => x.SerialNumber), "SA" + Clock.Now.ToString("yyyyMMdd"));
     }
 }
