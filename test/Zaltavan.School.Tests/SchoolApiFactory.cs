@@ -17,9 +17,12 @@ namespace Zaltavan.School.Tests;
 
 public class SchoolApiFactory : WebApplicationFactory<Program>, IAsyncLifetime
 {
+    // One database a run, shared by hosts derived with WithWebHostBuilder, dropped at the end.
+    private readonly string _database = $"school_test_{Guid.NewGuid():N}";
+
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
-        builder.UseSetting("ConnectionStrings:Default", $"Host=localhost;Port=5432;Database=school_test_{Guid.NewGuid():N};Username=postgres;Password=postgres");
+        builder.UseSetting("ConnectionStrings:Default", $"Host=localhost;Port=5432;Database={_database};Username=postgres;Password=postgres");
         builder.UseSetting("Abp:Telemetry:IsEnabled", "false");
         builder.UseSetting("PermissionGrants:reader:0", "School.Ages");
     }
