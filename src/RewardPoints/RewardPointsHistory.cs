@@ -1,4 +1,5 @@
 using System;
+using System.Linq.Expressions;
 using Volo.Abp.Domain.Entities;
 using Volo.Abp.MultiTenancy;
 
@@ -27,4 +28,7 @@ public class RewardPointsHistory : FullAuditedAggregateRoot<Guid>, IMultiTenant
     public virtual Guid? RelatedOrderId { get; set; }
 
     public virtual RewardPointType RewardPointType { get; set; }
+
+    // Points count towards the balance from their activation time until they expire.
+    public static Expression<Func<RewardPointsHistory, bool>> IsActiveAt(DateTime now) => e => e.CreatedOnTime <= now && (e.EndDate == null || e.EndDate > now);
 }

@@ -46,7 +46,8 @@ public class EfCoreRewardPointsHistoryRepository : EfCoreRepository<SchoolDbCont
     public virtual async Task<int> GetActivePointsSumAsync(Guid appUserId, DateTime now)
     {
         return await (await GetQueryableAsync())
-            .Where(e => e.AppUserId == appUserId && e.CreatedOnTime <= now && (e.EndDate == null || e.EndDate > now))
+            .Where(RewardPointsHistory.IsActiveAt(now))
+            .Where(e => e.AppUserId == appUserId)
             .SumAsync(e => e.Points);
     }
 

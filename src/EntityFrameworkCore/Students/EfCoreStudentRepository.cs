@@ -7,6 +7,7 @@ using Microsoft.EntityFrameworkCore;
 using Volo.Abp.Domain.Repositories.EntityFrameworkCore;
 using Volo.Abp.EntityFrameworkCore;
 using Zaltavan.School.Shared;
+using Zaltavan.School.RewardPoints;
 using Zaltavan.School.Students;
 
 namespace Zaltavan.School.EntityFrameworkCore.Students
@@ -86,7 +87,7 @@ namespace Zaltavan.School.EntityFrameworkCore.Students
         {
             var dbContext = await GetDbContextAsync();
             var now = DateTime.Now;
-            var points = dbContext.RewardPointsHistories.Where(h => h.CreatedOnTime <= now && (h.EndDate == null || h.EndDate > now));
+            var points = dbContext.RewardPointsHistories.Where(RewardPointsHistory.IsActiveAt(now));
             return (await GetQueryForNavigationPropertiesAsync())
                 .WhereIf(!string.IsNullOrWhiteSpace(filterText), e => e.Student.Name.Contains(filterText) || e.Student.Surname.Contains(filterText)
                     || e.Student.FullName.Contains(filterText) || e.Student.SerialNumber.Contains(filterText) || e.Student.PhoneNumber.Contains(filterText)
