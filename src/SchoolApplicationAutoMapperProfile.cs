@@ -129,7 +129,7 @@ public class SchoolApplicationAutoMapperProfile : Profile
 
         CreateMap<Student, StudentDto>();
         CreateMap<StudentCreateDto, Student>();
-        CreateMap<StudentUpdateDto, Student>();
+        CreateMap<StudentUpdateDto, Student>().ForMember(d => d.ConcurrencyStamp, o => o.Ignore());
         CreateMap<StudentWithNavigationProperties, StudentWithNavigationPropertiesDto>();
         CreateMap<AppFileDescriptor, AppFileDescriptorDto>();
         CreateMap<Term, LookupDto<Guid>>();

@@ -252,7 +252,7 @@ namespace Zaltavan.School.Bunks
             }
 
             //Note:Associate the assigned user with student or staff information.
-            if (input.UserId.HasValue)
+            if (input.UserId.HasValue && !input.IsCheckout)
             {
                 bunk.State = BunkStatus.Occupied;
                 // Maintenance requested together with a user takes priority over Occupied.

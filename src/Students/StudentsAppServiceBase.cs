@@ -633,6 +633,7 @@ _distributedEventBus = distributedEventBus;
             }
 
             ObjectMapper.Map(input, student);
+            student.SetConcurrencyStampIfNotNull(input.ConcurrencyStamp);
 
             // 如果用户信息为空,但参数有创建用户信息
             if (input.AppUserId == null && input.IsReCreateUser == true)
@@ -698,8 +699,6 @@ _distributedEventBus = distributedEventBus;
                     student.AttendingSchool = !string.IsNullOrEmpty(schoolUnit.FullName) ? schoolUnit.FullName : schoolUnit.Name;
                 }
             }
-
-            student.SetConcurrencyStampIfNotNull(input.ConcurrencyStamp);
 
             student = await _studentRepository.UpdateAsync(student, autoSave: true);
 

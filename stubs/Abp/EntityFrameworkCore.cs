@@ -82,11 +82,11 @@ namespace Volo.Abp.EntityFrameworkCore
 
         public override async Task<int> SaveChangesAsync(bool acceptAllChangesOnSuccess, System.Threading.CancellationToken cancellationToken = default)
         {
-            var now = _serviceProvider?.GetService<IClock>()?.Now ?? DateTime.Now;
+            var clock = _serviceProvider?.GetService<IClock>();
             var userId = _serviceProvider?.GetService<ICurrentUser>()?.Id;
             foreach (var entry in ChangeTracker.Entries().ToList())
             {
-                ApplyAbpConcepts(entry, now, userId);
+                ApplyAbpConcepts(entry, clock?.Now ?? DateTime.Now, userId);
             }
 
             try

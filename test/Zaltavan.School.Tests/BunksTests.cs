@@ -61,7 +61,7 @@ public class BunksTests(SchoolApiFactory factory)
         Assert.Equal((BunkStatus.Occupied, staff.Id, new DateTime(2022, 3, 1)), (inside.State, inside.StaffId, inside.CheckinTime));
         Assert.Equal("WuFang", (await client.GetFromJsonAsync<BunkWithNavigationPropertiesDto>($"{Url}/with-navigation-properties/{second.Id}")).ResidentName);
 
-        var checkout = new BunkUpdateDto { Number = "9", Name = "bk-9", RoomId = room.Id, IsCheckout = true };
+        var checkout = new BunkUpdateDto { Number = "9", Name = "bk-9", RoomId = room.Id, UserId = wu, StaffId = staff.Id, State = BunkStatus.Occupied, IsCheckout = true };
         var left = await (await client.PutAsJsonAsync($"{Url}/{second.Id}", checkout)).Content.ReadFromJsonAsync<BunkDto>();
         Assert.Equal((BunkStatus.Vacant, null, null, null, "bk-2"), (left.State, left.UserId, left.StaffId, left.CheckinTime, left.Name));
 

@@ -91,6 +91,14 @@ public class LeavesTests(SchoolApiFactory factory)
             Assert.Equal("lvb-tutor", Assert.Single(await ApproversAsync(leave.Leave.Id)).AppUser.UserName);
             Assert.Equal(["Agreed:lvb-tutor"], await RecordsAsync(leave.Leave.Id));
         }
+
+        var cal = (await PupilAsync("lvb-cal")).User;
+        for (var day = 3; day < 13; day += 2)
+        {
+            await _client.PostAsJsonAsync($"{Url}/bulk-create", new LeaveBulkCreateDto { ApplicantIds = [amy, bea, cal], BeginTime = DateTime.Now.AddDays(day), EndTime = DateTime.Now.AddDays(day + 1), Reason = "lvb-again" });
+        }
+        var numbers = (await _client.GetFromJsonAsync<PagedResultDto<LeaveWithNavigationPropertiesDto>>($"{Url}?reason=lvb-again&maxResultCount=20")).Items.Select(x => x.Leave.Number);
+        Assert.Equal(15, numbers.Distinct().Count());
     }
 
     [Fact]

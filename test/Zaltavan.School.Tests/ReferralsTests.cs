@@ -112,13 +112,18 @@ public class ReferralsTests(SchoolApiFactory factory)
         var edited = await (await _client.PutAsJsonAsync($"{Settlements}/{open.Id}", new ReferralSettlementUpdateDto { ReferralId = referral.Id, SettlementAmount = 45, PaymentState = PaymentStatus.Paid, Description = "st-late" })).Content.ReadFromJsonAsync<ReferralSettlementDto>();
         Assert.Equal((45m, true, open.SettlementNumber), (edited.SettlementAmount, edited.PaidTime.HasValue, edited.SettlementNumber));
 
-        var file = await GetAsync<FileDto>($"{Settlements}/as-excel-file?referralId={referral.Id}&sorting=ReferralSettlement.SettlementNumber");
-        var download = await factory.Client(null).GetAsync($"api/app/temp-files/stream?fileName={file.FileName}&fileType={file.FileType}&fileToken={file.FileToken}");
-        using var package = new ExcelPackage(new MemoryStream(await download.Content.ReadAsByteArrayAsync()));
-        var sheet = package.Workbook.Worksheets["Referral settlements"];
+        async Task<ExcelWorksheet> ExportAsync(string query)
+        {
+            var file = await GetAsync<FileDto>($"{Settlements}/as-excel-file?{query}");
+            var download = await factory.Client(null).GetAsync($"api/app/temp-files/stream?fileName={file.FileName}&fileType={file.FileType}&fileToken={file.FileToken}");
+            return new ExcelPackage(new MemoryStream(await download.Content.ReadAsByteArrayAsync())).Workbook.Worksheets["Referral settlements"];
+        }
+        var sheet = await ExportAsync($"referralId={referral.Id}&sorting=ReferralSettlement.SettlementNumber");
         Assert.Equal(("Settlement number", "Payment method", paid.SettlementNumber), (sheet.Cells[1, 1].Text, sheet.Cells[1, 7].Text, sheet.Cells[2, 1].Text));
         Assert.Equal((0.05m, "Paid", "st-cash", "Student referral"), (Convert.ToDecimal(sheet.Cells[2, 4].Value), sheet.Cells[2, 6].Text, sheet.Cells[2, 7].Text, sheet.Cells[2, 10].Text));
         Assert.Equal((45m, "st-late"), (Convert.ToDecimal(sheet.Cells[3, 2].Value), sheet.Cells[3, 9].Text));
+        var none = (await ExportAsync($"settlementNumber={(await SettleAsync(null, 30)).SettlementNumber}")).Cells;
+        Assert.Equal((30m, "", "", ""), (Convert.ToDecimal(none[2, 2].Value), none[2, 3].Text, none[2, 4].Text, none[2, 10].Text));
 
         Assert.Equal(2, (await GetAsync<PagedResultDto<LookupDto<Guid?>>>($"{Settlements}/referral-lookup?filter=st-referral")).TotalCount);
         await _client.DeleteAsync($"{Settlements}/{open.Id}");

@@ -118,6 +118,15 @@ public class StudentsTests(SchoolApiFactory factory)
         Assert.Equal(["stu-math", "stu-music"], listed.StudentClasses.Select(c => c.ClassName));
         Assert.Equal("13600000002", (await GetAsync<StudentWithNavigationPropertiesDto>($"{Url}/with-navigation-properties/{li.Id}")).AppUser.UserName);
 
+        var wang = await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "stu-Wang" });
+        var account = new StudentUpdateDto { FullName = "stu-Wang", PhoneNumber = "13600000003", IsReCreateUser = true, ConcurrencyStamp = wang.ConcurrencyStamp };
+        var withAccount = await (await _client.PutAsJsonAsync($"{Url}/{wang.Id}", account)).Content.ReadFromJsonAsync<StudentDto>();
+        Assert.Equal("13600000003", (await GetAsync<StudentWithNavigationPropertiesDto>($"{Url}/with-navigation-properties/{wang.Id}")).AppUser.UserName);
+        (account.IsReCreateUser, account.AppUserId) = (false, withAccount.AppUserId);
+        Assert.Equal(HttpStatusCode.Conflict, (await _client.PutAsJsonAsync($"{Url}/{wang.Id}", account)).StatusCode);
+        account.ConcurrencyStamp = null;
+        Assert.Equal(HttpStatusCode.OK, (await _client.PutAsJsonAsync($"{Url}/{wang.Id}", account)).StatusCode);
+
         var again = await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "stu-Li Again", AppUserId = li.AppUserId });
         Assert.Equal(again.Id, (await GetAsync<StudentDto>($"{Url}/by-user/{li.AppUserId}")).Id);
         await _client.DeleteAsync($"{Url}/{li.Id}");

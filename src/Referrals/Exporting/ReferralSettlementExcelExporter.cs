@@ -49,14 +49,14 @@ public class ReferralSettlementExcelExporter(ITempFileCacheManager tempFileCache
                     sheet, 2, referralSettlements,
                     _ => _.ReferralSettlement.SettlementNumber,
                     _ => _.ReferralSettlement.SettlementAmount,
-                    _ => _.Referral.BasicAmount,
-                    _ => _.ReferralSettlement.SettlementAmount.HasValue && _.Referral.BasicAmount > 0 ? Math.Round(_.ReferralSettlement.SettlementAmount.Value / _.Referral.BasicAmount, 4) : 0,
+                    _ => _.Referral?.BasicAmount,
+                    _ => _.Referral == null ? null : _.ReferralSettlement.SettlementAmount.HasValue && _.Referral.BasicAmount > 0 ? Math.Round(_.ReferralSettlement.SettlementAmount.Value / _.Referral.BasicAmount, 4) : 0,
                     _ => _.ReferralSettlement.RefundedAmount,
                     _ => L[$"Enum:PaymentStatus:{(int)_.ReferralSettlement.PaymentState}"],
                     _ => _.PaymentMethodName,
                     _ => _.ReferralSettlement.PaidTime,
                     _ => _.ReferralSettlement.Description,
-                    _ => L[$"Enum:ReferralType:{(int)_.Referral.ReferralType}"]
+                    _ => _.Referral == null ? null : L[$"Enum:ReferralType:{(int)_.Referral.ReferralType}"]
                     );
 
                 // Column 8 is PaidTime in the header order, so this index must change if columns
