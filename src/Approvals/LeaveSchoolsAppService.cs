@@ -334,6 +334,12 @@ namespace Zaltavan.School.Approvals
 
             var leaveSchool = await _leaveSchoolRepository.GetAsync(id);
 
+            // A record moved to another student is checked as on create: one record per student.
+            if (leaveSchool.StudentId != input.StudentId && await _leaveSchoolManager.IsExistingLeaveSchoolAsync(leaveSchool.TenantId, input.StudentId))
+            {
+                throw new UserFriendlyException(L["CurrentStudentAlreadyHasALeaveSchool"]);
+            }
+
             // Copies the input onto the tracked entity. Fields that are not mapped, such as Number
             // and CheckCode, keep their stored values.
             ObjectMapper.Map(input, leaveSchool);

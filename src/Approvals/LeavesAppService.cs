@@ -342,7 +342,7 @@ namespace Zaltavan.School.Approvals
                         // rejected, not just that applicant.
                         if (await _leaveManager.IsExistingNotCompletedLeaveAsync(leave.TenantId, leave.ApplicantId, leave.BeginTime, leave.EndTime))
                         {
-                            throw new UserFriendlyException(L["ApplicantHasNotCompletedLeave", student!.FullName!]);
+                            throw new UserFriendlyException(L["ApplicantHasNotCompletedLeave", student?.FullName]);
                         }
 
                         // 插入审批人记录

@@ -61,7 +61,7 @@ namespace Zaltavan.School.Bunks
             {
                 if (item.Bunk.UserId.HasValue)
                 {
-                    var appUser = await _appUserRepository.GetAsync(item.Bunk.UserId.Value);
+                    var appUser = await _appUserRepository.FirstOrDefaultAsync(x => x.Id == item.Bunk.UserId.Value);
                     // Surname and Name are joined with no separator, so "Li" and "Ming" give
                     // "LiMing"; the user lookup filter below matches this joined form.
                     item.ResidentName = appUser?.Surname + appUser?.Name;
@@ -82,7 +82,7 @@ namespace Zaltavan.School.Bunks
             // A bunk with no UserId keeps ResidentName unset.
             if (bunk.Bunk.UserId.HasValue)
             {
-                var appUser = await _appUserRepository.GetAsync(bunk.Bunk.UserId.Value);
+                var appUser = await _appUserRepository.FirstOrDefaultAsync(x => x.Id == bunk.Bunk.UserId.Value);
                 bunk.ResidentName = appUser?.Surname + appUser?.Name;
             }
            
@@ -217,6 +217,12 @@ namespace Zaltavan.School.Bunks
                 {
                     throw new UserFriendlyException(L["BunkIsExisting", input.Number, input.Name]);
                 }
+            }
+
+            // 该用户是否已分配床位
+            if (input.UserId.HasValue && !input.IsCheckout && input.UserId != bunk.UserId && await _bunkManager.IsUserAssignedAsync(CurrentTenant.Id, input.UserId.Value))
+            {
+                throw new UserFriendlyException(L["UserAlreadyAssignedABunk"]);
             }
 
             // Captured before mapping so the event can report the occupant the bunk had before

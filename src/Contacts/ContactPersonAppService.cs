@@ -64,9 +64,9 @@ public class ContactPersonAppService : ApplicationService, IContactPersonAppServ
 
     public virtual async Task<FileDto> GetListToExcelAsync(GetContactPersonsInput input)
     {
-        // Lifting the page size exports every matching row; SkipCount from the input is still
-        // applied.
+        // Lifting the page size and the skip exports every matching row.
         input.MaxResultCount = int.MaxValue;
+        input.SkipCount = 0;
 
         var list = await _contactPersonRepository.GetListWithNavigationPropertiesAsync(input.FilterText, input.Name,
             input.Surname, input.FullName, input.ContactPersonType, input.PhoneNumber, input.Description, input.IsPrimary

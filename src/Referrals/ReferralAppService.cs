@@ -82,10 +82,10 @@ public class ReferralAppService : ApplicationService, IReferralAppService
     /// </summary>
     public virtual async Task<ReferralSettlementSummaryDto> GetSettlementSummaryAsync(GetReferralsInput input)
     {
-        // This lifts the page limit so the sums cover all matching rows. SkipCount is still passed
-        // on, so a non-zero skip leaves out the first rows. The change is made on the caller's
-        // input object.
+        // This lifts the page limit and the skip so the sums cover all matching rows. The change
+        // is made on the caller's input object.
         input.MaxResultCount = Int32.MaxValue;
+        input.SkipCount = 0;
         var items = await _referralRepository.GetListWithNavigationPropertiesAsync(input.FilterText, input.KeyResult, input.ProgressInitialValueMin, input.ProgressInitialValueMax, input.ProgressCurrentValueMin, input.ProgressCurrentValueMax, input.ProgressTargetValueMin, input.ProgressTargetValueMax, input.ProgressState, input.ProportionMin, input.ProportionMax, input.PointMin, input.PointMax, input.BasicAmountMin, input.BasicAmountMax, input.ReferrerId, input.ReferralName, input.ReferralType, input.SettlementState, input.StudentId, input.AppUserId, input.ReferralCategoryId, input.CreationTimeMin, input.CreationTimeMax, input.Sorting, input.MaxResultCount, input.SkipCount);        
         var dtos = ObjectMapper.Map<List<ReferralWithNavigationProperties>, List<ReferralWithNavigationPropertiesDto>>(items);
 

@@ -133,9 +133,9 @@ public class ReferralSettlementAppService : ApplicationService, IReferralSettlem
     /// </summary>
     public virtual async Task<FileDto> GetListToExcelAsync(GetReferralSettlementsInput input)
     {
-        // Removes the page-size cap. SkipCount still applies, so a non-zero value drops the
-        // leading rows from the export.
+        // Removes the page-size cap and the skip, so the export holds every matching row.
         input.MaxResultCount = int.MaxValue;
+        input.SkipCount = 0;
         var items = await _referralSettlementRepository.GetListWithNavigationPropertiesAsync(input.FilterText, input.SettlementNumber, input.SettlementAmountMin, input.SettlementAmountMax, input.RefundedAmountMin, input.RefundedAmountMax, input.PaymentState, input.PaymentMethodId, input.PaidTimeMin, input.PaidTimeMax, input.Description, input.ReferralId, input.Sorting, input.MaxResultCount, input.SkipCount);
         var result = ObjectMapper.Map<List<ReferralSettlementWithNavigationProperties>, List<ReferralSettlementWithNavigationPropertiesDto>>(items);
         foreach (var item in result)

@@ -66,9 +66,9 @@ namespace Zaltavan.School.Rooms
                 {
                     if (bunk.Bunk.UserId != null)
                     {
-                        // GetAsync throws if the user id no longer exists, and that fails the
-                        // whole listing. The null-conditionals below never see a null from it.
-                        var user = await _appUserRepository.GetAsync(bunk.Bunk.UserId.Value);
+                        // A user id that no longer exists gives a null user, and the bunk is
+                        // listed without a resident name.
+                        var user = await _appUserRepository.FirstOrDefaultAsync(x => x.Id == bunk.Bunk.UserId.Value);
                         // Surname and Name are joined with no separator. A null part concatenates
                         // as empty.
                         bunk.ResidentName = user?.Surname + user?.Name;
@@ -83,9 +83,9 @@ namespace Zaltavan.School.Rooms
 
         public virtual async Task<FileDto> GetListToExcelAsync(GetRoomsInput input)
         {
-            // Lifts the page size so the export holds every matching room. SkipCount is still
-            // passed through, so a nonzero skip drops the leading rows.
+            // Lifts the page size and the skip so the export holds every matching room.
             input.MaxResultCount = int.MaxValue;    
+            input.SkipCount = 0;
             var items = await _roomRepository.GetListWithNavigationPropertiesAsync(input.FilterText, input.Name, input.Description, input.FloorMin, input.FloorMax, input.CapacityMin, input.CapacityMax, input.State, input.UsageType, input.OUId, input.BuildingId, input.Sorting, input.MaxResultCount, input.SkipCount);
             var result = ObjectMapper.Map<List<RoomWithNavigationProperties>, List<RoomWithNavigationPropertiesDto>>(items);
             foreach (var item in result)
@@ -96,7 +96,7 @@ namespace Zaltavan.School.Rooms
                 {
                     if (bunk.Bunk.UserId != null)
                     {
-                        var user = await _appUserRepository.GetAsync(bunk.Bunk.UserId.Value);
+                        var user = await _appUserRepository.FirstOrDefaultAsync(x => x.Id == bunk.Bunk.UserId.Value);
                         bunk.ResidentName = user?.Surname + user?.Name;
                     }
                 }
@@ -115,7 +115,7 @@ namespace Zaltavan.School.Rooms
             {
                 if (bunk.Bunk.UserId != null)
                 {
-                    var user = await _appUserRepository.GetAsync(bunk.Bunk.UserId.Value);
+                    var user = await _appUserRepository.FirstOrDefaultAsync(x => x.Id == bunk.Bunk.UserId.Value);
                     bunk.ResidentName = user?.Surname + user?.Name;
                 }
             }

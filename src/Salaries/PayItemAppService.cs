@@ -160,6 +160,12 @@ public class PayItemAppService : ApplicationService, IPayItemAppService
     {
         var payItem = ObjectMapper.Map<PayItemCreateDto, PayItem>(input);
         payItem.TenantId = CurrentTenant.Id;
+        // Deduction lines are stored as negative amounts, as on update.
+        if (payItem.PayStructurePayUnitId.HasValue && (await _payStructurePayUnitRepository.GetAsync(payItem.PayStructurePayUnitId.Value)).IsDeduction)
+        {
+            payItem.Due = -Math.Abs(payItem.Due);
+            payItem.ActualPaid = -Math.Abs(payItem.ActualPaid);
+        }
         payItem = await _payItemRepository.InsertAsync(payItem);
 
         if (payItem.SalaryId.HasValue)

@@ -130,9 +130,10 @@ public class SalaryAppService : SchoolAppService, ISalaryAppService
 
     public virtual async Task<SalarySummaryDto> GetSummaryAsync(GetSalariesInput input)
     {
-        // The page size is lifted to int.MaxValue so that the sums cover every matching salary.
-        // SkipCount from the input still applies.
+        // The page size is lifted to int.MaxValue and the skip dropped so that the sums cover
+        // every matching salary.
         input.MaxResultCount = int.MaxValue;
+        input.SkipCount = 0;
         var totalCount = await _salaryRepository.GetCountAsync(input.FilterText, input.Name, input.DisplayName,
             input.DateMin, input.DateMax, input.Description,
             input.SalaryBeforeTaxMin, input.SalaryBeforeTaxMax, input.IndividualIncomeTaxMin, input.IndividualIncomeTaxMax,

@@ -143,12 +143,12 @@ public class SenseLinkAppService : SchoolAppService, ISenseLinkAppService
         {
             uri += $"&groupIds={string.Join(",", input.GroupIds)}";
         }
-        //默认为1，当skipCount大于maxResultCount时输出page为skipCount除以maxResultCount
+        //默认为1，当skipCount不小于maxResultCount时输出page为skipCount除以maxResultCount加1
         var page = 1;
-        // Converts the skip/take paging into a page number. Skip 40 with size 20 gives page 2. Any
-        // skip up to the size stays on page 1.
-        if (input.SkipCount > input.MaxResultCount) {
-            page = input.SkipCount / input.MaxResultCount;
+        // Converts the skip/take paging into a page number. Skip 20 with size 20 gives page 2,
+        // skip 40 gives page 3. Any skip below the size stays on page 1.
+        if (input.SkipCount >= input.MaxResultCount) {
+            page = input.SkipCount / input.MaxResultCount + 1;
         }
         uri += $"&page={page}&&size={input.MaxResultCount}";
 

@@ -60,9 +60,9 @@ public class StaffAnnualCostsAppService : ApplicationService, IStaffAnnualCostsA
 
     public virtual async Task<StaffAnnualCostSummaryDto> GetSummaryAsync(GetStaffAnnualCostsInput input)
     {
-        // Lifts the page size so the totals cover every matching record, but SkipCount is still
-        // applied, so a non-zero skip leaves out the skipped rows.
+        // Lifts the page size and the skip so the totals cover every matching record.
         input.MaxResultCount = int.MaxValue;
+        input.SkipCount = 0;
 
         var items = await _staffAnnualCostRepository.GetListWithNavigationPropertiesAsync(input.FilterText, input.FiscalYearId, input.FiscalYearName, input.FiscalYearCode, input.EstimatedCostMin, input.EstimatedCostMax, input.ActualCostMin, input.ActualCostMax, input.CurrentCostMin, input.CurrentCostMax, input.CalendarYearMin, input.CalendarYearMax, input.StartDateMin, input.StartDateMax, input.EndDateMin, input.EndDateMax, input.StaffId, input.Sorting, input.MaxResultCount, input.SkipCount);
         var totalItems = ObjectMapper.Map<List<StaffAnnualCostWithNavigationProperties>, List<StaffAnnualCostWithNavigationPropertiesDto>>(items);

@@ -86,9 +86,9 @@ namespace Zaltavan.School.Staffs
         public virtual async Task<StaffPayStructureSummaryDto> GetSummaryAsync(GetStaffPayStructuresInput input)
         {
             // The summary must cover every matching entry, not one page, so the page size is
-            // raised to the maximum. The caller's SkipCount still applies, so a non-zero skip
-            // leaves out the first rows.
+            // raised to the maximum and the caller's SkipCount is dropped.
             input.MaxResultCount = int.MaxValue;
+            input.SkipCount = 0;
             var items = await _staffPayStructureRepository.GetListWithNavigationPropertiesAsync(input.FilterText, input.BeginDateMin, input.BeginDateMax, input.EndDateMin, input.EndDateMax, input.EstimatedCostMin, input.EstimatedCostMax, input.IsPaid, input.PaidTimeMin, input.PaidTimeMax, input.SalaryDateMin, input.SalaryDateMax, input.ActualCostMin, input.ActualCostMax, input.CurrentCostMin, input.CurrentCostMax, input.LockCurrentCost, input.StaffId, input.PayStructureId, input.Sorting, input.MaxResultCount, input.SkipCount);
 
             var result = ObjectMapper.Map<List<StaffPayStructureWithNavigationProperties>, List<StaffPayStructureWithNavigationPropertiesDto>>(items);
@@ -253,6 +253,7 @@ namespace Zaltavan.School.Staffs
             var payStructureTotalPaymentAmount = await _payStructureManager.GetTotalPayAmount(CurrentTenant.Id, payStructure.Id);
 
             var staffPayStructure = await _staffPayStructureRepository.GetAsync(id);
+            var (previousStaffId, previousBeginDate, previousEndDate) = (staffPayStructure.StaffId, staffPayStructure.BeginDate, staffPayStructure.EndDate);
             ObjectMapper.Map(input, staffPayStructure);
             // On update only the estimated cost is reset. The current cost keeps the value mapped
             // from the input, so manual overrides and reallocated amounts survive.
@@ -277,6 +278,27 @@ namespace Zaltavan.School.Staffs
                         AnnualStartDate = fiscalYear.StartDate,
                         AnnualEndDate = fiscalYear.EndDate,
                         StaffAnnualCostId = staffAnnualCost.Id
+                    });
+                }
+            }
+
+            // An entry moved to another staff member or fiscal year also changes the cost of the
+            // one it left.
+            var previousFiscalYear = fiscalYears.Items.Where(x => x.StartDate <= previousBeginDate && x.EndDate >= previousEndDate).FirstOrDefault();
+            if (previousFiscalYear != null && (previousStaffId != staffPayStructure.StaffId || previousFiscalYear.Id != fiscalYear?.Id))
+            {
+                var previousAnnualCost = (await _staffAnnualCostRepository.GetQueryableAsync()).Where(x => x.FiscalYearId == previousFiscalYear.Id
+                                                       && x.StaffId == previousStaffId
+                ).FirstOrDefault();
+                if (previousAnnualCost != null)
+                {
+                    await _distributedEventBus.PublishAsync(new StaffPayCostChangedEto()
+                    {
+                        TenantId = staffPayStructure.TenantId,
+                        StaffId = previousStaffId,
+                        AnnualStartDate = previousFiscalYear.StartDate,
+                        AnnualEndDate = previousFiscalYear.EndDate,
+                        StaffAnnualCostId = previousAnnualCost.Id
                     });
                 }
             }

@@ -266,6 +266,7 @@ namespace Zaltavan.School.Students
                 }
             }
             input.MaxResultCount = int.MaxValue;
+            input.SkipCount = 0;
             var items = await _studentRepository.GetListWithNavigationPropertiesAsync(input.FilterText,
                 input.Name, input.Surname, input.SerialNumber, input.PhoneNumber, input.IDNumber, input.Gender,
                 input.CheckInDateMin, input.CheckInDateMax, input.CheckOutDateMin, input.CheckOutDateMax, input.State,
@@ -323,6 +324,7 @@ namespace Zaltavan.School.Students
             }
 
             input.MaxResultCount = int.MaxValue;
+            input.SkipCount = 0;
             var items = await _studentRepository.GetListWithNavigationPropertiesAsync(input.FilterText,
                 input.Name, input.Surname, input.SerialNumber, input.PhoneNumber, input.IDNumber, input.Gender,
                 input.CheckInDateMin, input.CheckInDateMax, input.CheckOutDateMin, input.CheckOutDateMax, input.State,
@@ -581,7 +583,7 @@ namespace Zaltavan.School.Students
                     CurrentTenant.Id
                 );
 
-                (await UserManager.CreateAsync(user, "1q2w3E!")).CheckErrors();
+                (await UserManager.CreateAsync(user)).CheckErrors();
                 (await UserManager.AddDefaultRolesAsync(user)).CheckErrors();
 
                 var studentUser = ObjectMapper.Map<IdentityUser, IdentityUserDto>(user);
@@ -769,7 +771,7 @@ namespace Zaltavan.School.Students
                 );
 
 
-                (await UserManager.CreateAsync(user, "1q2w3E!")).CheckErrors();
+                (await UserManager.CreateAsync(user)).CheckErrors();
                 (await UserManager.AddDefaultRolesAsync(user)).CheckErrors();
 
                 var studentUser = ObjectMapper.Map<IdentityUser, IdentityUserDto>(user);
@@ -808,8 +810,11 @@ namespace Zaltavan.School.Students
 
                     if (userUser.PhoneNumber != student.PhoneNumber)
                     {
-                        (await UserManager.SetUserNameAsync(userUser, student.PhoneNumber)).CheckErrors();
-                        (await UserManager.SetEmailAsync(userUser, student.PhoneNumber + "@student-mail.example")).CheckErrors();
+                        if (!string.IsNullOrWhiteSpace(student.PhoneNumber))
+                        {
+                            (await UserManager.SetUserNameAsync(userUser, student.PhoneNumber)).CheckErrors();
+                            (await UserManager.SetEmailAsync(userUser, student.PhoneNumber + "@student-mail.example")).CheckErrors();
+                        }
                         (await UserManager.SetPhoneNumberAsync(userUser, student.PhoneNumber)).CheckErrors();
                     }
 

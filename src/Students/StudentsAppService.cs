@@ -182,6 +182,7 @@ namespace Zaltavan.School.Students
             }
 
             input.MaxResultCount = int.MaxValue;
+            input.SkipCount = 0;
 
             var lookupData = await _studentRepository.GetListWithNavigationPropertiesAsync(input.FilterText, input.Name, input.Surname, input.SerialNumber, input.PhoneNumber, input.IDNumber, input.Gender, input.CheckInDateMin, input.CheckInDateMax, input.CheckOutDateMin, input.CheckOutDateMax, input.State, input.Nationality, input.IsActive, input.RegisteredResidence, input.Remark, input.BirthdayMin, input.BirthdayMax, input.BunkId, input.DormitoryRoomId, input.ProfessionalCourseAppraisal, input.LiteracyCourseAppraisal, input.FullName, input.PointsBalanceMin, input.PointsBalanceMax, input.AttendingSchool, input.ProcessState, input.AppUserId, input.TermId, input.GradeId, input.ClassId, input.ContactWayId, input.SchoolUnitId, input.AgeId, input.SchoolGradeId, studentIds, input.Sorting, input.MaxResultCount, input.SkipCount);
 
@@ -219,6 +220,7 @@ namespace Zaltavan.School.Students
             }
 
             input.MaxResultCount = int.MaxValue;
+            input.SkipCount = 0;
 
             var lookupData = await _studentRepository.GetListWithNavigationPropertiesAsync(input.FilterText, input.Name, input.Surname, input.SerialNumber, input.PhoneNumber, input.IDNumber, input.Gender, input.CheckInDateMin, input.CheckInDateMax, input.CheckOutDateMin, input.CheckOutDateMax, input.State, input.Nationality, input.IsActive, input.RegisteredResidence, input.Remark, input.BirthdayMin, input.BirthdayMax, input.BunkId, input.DormitoryRoomId, input.ProfessionalCourseAppraisal, input.LiteracyCourseAppraisal, input.FullName, input.PointsBalanceMin, input.PointsBalanceMax, input.AttendingSchool, input.ProcessState, input.AppUserId, input.TermId, input.GradeId, input.ClassId, input.ContactWayId, input.SchoolUnitId, input.AgeId, input.SchoolGradeId, studentIds, input.Sorting, input.MaxResultCount, input.SkipCount);
 
@@ -399,6 +401,7 @@ namespace Zaltavan.School.Students
             }
 
             input.MaxResultCount = int.MaxValue;
+            input.SkipCount = 0;
 
             var lookupData = await _studentRepository.GetListWithNavigationPropertiesAsync(input.FilterText, input.Name, input.Surname, input.SerialNumber, input.PhoneNumber, input.IDNumber, input.Gender, input.CheckInDateMin, input.CheckInDateMax, input.CheckOutDateMin, input.CheckOutDateMax, input.State, input.Nationality, input.IsActive, input.RegisteredResidence, input.Remark, input.BirthdayMin, input.BirthdayMax, input.BunkId, input.DormitoryRoomId, input.ProfessionalCourseAppraisal, input.LiteracyCourseAppraisal, input.FullName, input.PointsBalanceMin, input.PointsBalanceMax, input.AttendingSchool, input.ProcessState, input.AppUserId, input.TermId, input.GradeId, input.ClassId, input.ContactWayId, input.SchoolUnitId, input.AgeId, input.SchoolGradeId, studentIds, input.Sorting, input.MaxResultCount, input.SkipCount);
 

@@ -433,7 +433,7 @@ _distributedEventBus = distributedEventBus;
            appUser.Email,
            CurrentTenant.Id
        );
-                (await UserManager.CreateAsync(user, "1q2w3E!")).CheckErrors();
+                (await UserManager.CreateAsync(user)).CheckErrors();
 
                 //添加默认角色
                 (await UserManager.AddDefaultRolesAsync(user)).CheckErrors();
@@ -663,7 +663,7 @@ _distributedEventBus = distributedEventBus;
            appUser.Email,
            CurrentTenant.Id
        );
-                (await UserManager.CreateAsync(user, "1q2w3E!")).CheckErrors();
+                (await UserManager.CreateAsync(user)).CheckErrors();
 
                 //添加默认角色
                 (await UserManager.AddDefaultRolesAsync(user)).CheckErrors();
@@ -719,8 +719,11 @@ _distributedEventBus = distributedEventBus;
                     // 同步更新User的PhoneNumber（如果发生变化）
                     if (user.PhoneNumber != student.PhoneNumber)
                     {
-                        (await UserManager.SetUserNameAsync(user, student.PhoneNumber)).CheckErrors();
-                        (await UserManager.SetEmailAsync(user, student.PhoneNumber + "@students.example")).CheckErrors();
+                        if (!string.IsNullOrWhiteSpace(student.PhoneNumber))
+                        {
+                            (await UserManager.SetUserNameAsync(user, student.PhoneNumber)).CheckErrors();
+                            (await UserManager.SetEmailAsync(user, student.PhoneNumber + "@students.example")).CheckErrors();
+                        }
                         (await UserManager.SetPhoneNumberAsync(user, student.PhoneNumber)).CheckErrors();
 
                     }

@@ -66,12 +66,17 @@ namespace Volo.Abp.Identity
 
         public virtual async Task<IdentityResult> CreateAsync(IdentityUser user, string password)
         {
+            user.PasswordHash = _passwordHasher.HashPassword(user, password);
+            return await CreateAsync(user);
+        }
+
+        public virtual async Task<IdentityResult> CreateAsync(IdentityUser user)
+        {
             if (await IsUserNameTakenAsync(user))
             {
                 return DuplicateUserName(user);
             }
 
-            user.PasswordHash = _passwordHasher.HashPassword(user, password);
             await _userRepository.InsertAsync(user, autoSave: true);
             return IdentityResult.Success;
         }

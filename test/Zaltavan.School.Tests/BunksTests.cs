@@ -56,6 +56,7 @@ public class BunksTests(SchoolApiFactory factory)
         var occupied = Assert.Single((await client.GetFromJsonAsync<PagedResultDto<BunkWithNavigationPropertiesDto>>($"{Url}?roomId={room.Id}&state=1")).Items);
         Assert.Equal(("bk-1", "LiLei", "bk-201"), (occupied.Bunk.Name, occupied.ResidentName, occupied.Room.Name));
 
+        Assert.Equal("This user is already assigned a bunk.", await RefusedAsync(await client.PutAsJsonAsync($"{Url}/{second.Id}", new BunkUpdateDto { Number = "2", Name = "bk-2", RoomId = room.Id, UserId = li })));
         var checkin = new BunkUpdateDto { Number = "2", Name = "bk-2", RoomId = room.Id, UserId = wu, IsCheckin = true };
         var inside = await (await client.PutAsJsonAsync($"{Url}/{second.Id}", checkin)).Content.ReadFromJsonAsync<BunkDto>();
         Assert.Equal((BunkStatus.Occupied, staff.Id, new DateTime(2022, 3, 1)), (inside.State, inside.StaffId, inside.CheckinTime));

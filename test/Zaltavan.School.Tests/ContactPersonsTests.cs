@@ -59,7 +59,7 @@ public class ContactPersonsTests(SchoolApiFactory factory)
         await client.PostAsJsonAsync(Url, new ContactPersonCreateDto { FullName = "cpx-Zhao Gang", PhoneNumber = "13700000001", ContactPersonType = ContactPersonType.Father, IsPrimary = true, StudentId = student });
         await client.PostAsJsonAsync(Url, new ContactPersonCreateDto { FullName = "cpx-Sun Li", PhoneNumber = "13700000002", ContactPersonType = ContactPersonType.Mother, DisplayOrder = 1, StudentId = student });
 
-        var file = await client.GetFromJsonAsync<FileDto>($"{Url}/as-excel-file?studentId={student}");
+        var file = await client.GetFromJsonAsync<FileDto>($"{Url}/as-excel-file?studentId={student}&skipCount=1");
         var bytes = await client.GetByteArrayAsync($"api/app/temp-files/stream?fileName={file.FileName}&fileType={file.FileType}&fileToken={file.FileToken}");
         using var workbook = new XLWorkbook(new MemoryStream(bytes));
         var sheet = workbook.Worksheets.First();

@@ -61,7 +61,7 @@ public class ReferralsTests(SchoolApiFactory factory)
         Assert.Equal(("rf-user-1", "rf-agents", 100m, 300m), (found.AppUser.UserName, found.ReferralCategory.Name, found.CumulativeSettlementAmount, found.MaximumSettlementAmount));
         var page = await GetAsync<PagedResultDto<ReferralWithNavigationPropertiesDto>>($"{Url}?keyResult=rf-new&sorting=Referral.BasicAmount&maxResultCount=1");
         Assert.Equal((2, b.Id), (page.TotalCount, Assert.Single(page.Items).Referral.Id));
-        var summary = await GetAsync<ReferralSettlementSummaryDto>($"{Url}/settlement-summary?keyResult=rf-new");
+        var summary = await GetAsync<ReferralSettlementSummaryDto>($"{Url}/settlement-summary?keyResult=rf-new&skipCount=1");
         Assert.Equal((100m, 400m, 300m), (summary.SettledAmount, summary.AccruedAmount, summary.BalanceDue));
 
         await _client.PutAsJsonAsync($"{Url}/{b.Id}", new ReferralUpdateDto { KeyResult = "rf-new pupil B", BasicAmount = 1000, Point = 20 });
@@ -118,7 +118,7 @@ public class ReferralsTests(SchoolApiFactory factory)
             var download = await factory.Client(null).GetAsync($"api/app/temp-files/stream?fileName={file.FileName}&fileType={file.FileType}&fileToken={file.FileToken}");
             return new ExcelPackage(new MemoryStream(await download.Content.ReadAsByteArrayAsync())).Workbook.Worksheets["Referral settlements"];
         }
-        var sheet = await ExportAsync($"referralId={referral.Id}&sorting=ReferralSettlement.SettlementNumber");
+        var sheet = await ExportAsync($"referralId={referral.Id}&sorting=ReferralSettlement.SettlementNumber&skipCount=1");
         Assert.Equal(("Settlement number", "Payment method", paid.SettlementNumber), (sheet.Cells[1, 1].Text, sheet.Cells[1, 7].Text, sheet.Cells[2, 1].Text));
         Assert.Equal((0.05m, "Paid", "st-cash", "Student referral"), (Convert.ToDecimal(sheet.Cells[2, 4].Value), sheet.Cells[2, 6].Text, sheet.Cells[2, 7].Text, sheet.Cells[2, 10].Text));
         Assert.Equal((45m, "st-late"), (Convert.ToDecimal(sheet.Cells[3, 2].Value), sheet.Cells[3, 9].Text));

@@ -49,13 +49,16 @@ public class RoomsTests(SchoolApiFactory factory)
         var rooms = await client.GetFromJsonAsync<PagedResultDto<RoomWithNavigationPropertiesDto>>($"{Url}?buildingId={building.Id}&sorting=Room.Name desc");
         Assert.Equal((2, "rm-102", "ZhangSan"), (rooms.TotalCount, rooms.Items[0].Room.Name, rooms.Items[0].Bunks[1].ResidentName));
 
-        var file = await client.GetFromJsonAsync<FileDto>($"{Url}/to-excel?buildingId={building.Id}");
+        var file = await client.GetFromJsonAsync<FileDto>($"{Url}/to-excel?buildingId={building.Id}&skipCount=1");
         var download = await client.GetAsync($"api/app/temp-files/stream?fileName={file.FileName}&fileType={file.FileType}&fileToken={file.FileToken}");
         using var workbook = new XLWorkbook(new MemoryStream(await download.Content.ReadAsByteArrayAsync()));
         var sheet = workbook.Worksheet("Room bunks");
         Assert.Equal(["Room", "rm-101-1", "rm-101-2", "rm-101-3"], sheet.Row(1).Cells(1, 4).Select(c => c.GetString()));
         Assert.Equal(["rm-101", "rm-102", "ZhangSan"], new[] { sheet.Cell(2, 1), sheet.Cell(3, 1), sheet.Cell(3, 3) }.Select(c => c.GetString()));
 
+        await factory.InScopeAsync(sp => sp.GetRequiredService<IRepository<IdentityUser, Guid>>().DeleteAsync(user.Id));
+        rooms = await client.GetFromJsonAsync<PagedResultDto<RoomWithNavigationPropertiesDto>>($"{Url}?buildingId={building.Id}&sorting=Room.Name desc");
+        Assert.Equal("", rooms.Items[0].Bunks[1].ResidentName);
         Assert.Equal(3, (await client.GetFromJsonAsync<RoomDto>($"{Url}/{big.Id}")).Capacity);
         await client.DeleteAsync($"{Url}/{big.Id}");
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"{Url}/{big.Id}")).StatusCode);

@@ -120,7 +120,7 @@ public class SalariesTests(SchoolApiFactory factory)
         Assert.Equal([false, true, false], list.Items.Select(x => x.IsAccountChecked));
         Assert.Equal(("sls-bank", "CI-sls-1", "sls-Wu"), (list.Items[1].PaymentMethodName, list.Items[1].ChargeItemNumber, list.Items[1].Staff.FullName));
 
-        var summary = await client.GetFromJsonAsync<SalarySummaryDto>($"{Url}/summary?name=sls-");
+        var summary = await client.GetFromJsonAsync<SalarySummaryDto>($"{Url}/summary?name=sls-&skipCount=1");
         Assert.Equal((3000m, 3000m), (summary.BeforeTaxSubTotal, summary.ActualSubTotal));
         Assert.Equal([("sls-bank", 2), ("sls-cash", 1)], summary.PaymentMethodCounts.Select(x => (x.PaymentMethod.Name, x.Count)));
         Assert.Equal("sls-cash", (await client.GetFromJsonAsync<SalaryWithNavigationPropertiesDto>($"{Url}/with-navigation-properties/{list.Items[0].Salary.Id}")).PaymentMethodName);
@@ -140,7 +140,7 @@ public class SalariesTests(SchoolApiFactory factory)
         var salary = await PostAsync<SalaryDto>(client, Url, new SalaryCreateDto { Name = "pit-salary", PlannedCost = 500 });
 
         var fine = await PostAsync<PayItemDto>(client, "api/app/pay-items", new PayItemCreateDto { Name = "pit-late", SalaryId = salary.Id, PayUnitId = unit.Id, PayStructurePayUnitId = deduction.Id, Due = 50, ActualPaid = 50 });
-        Assert.Equal(1, fine.DisplayOrder);
+        Assert.Equal((1, -50m, -50m), (fine.DisplayOrder, fine.Due, fine.ActualPaid));
         var edit = new PayItemUpdateDto { Name = "pit-late", SalaryId = salary.Id, PayUnitId = unit.Id, PayStructurePayUnitId = deduction.Id, Due = 80, ActualPaid = 80, DisplayOrder = 1 };
         var edited = await (await client.PutAsJsonAsync($"api/app/pay-items/{fine.Id}", edit)).Content.ReadFromJsonAsync<PayItemDto>();
         Assert.Equal((-80m, -80m), (edited.Due, edited.ActualPaid));

@@ -42,7 +42,7 @@ public class SenseLinkTests(SchoolApiFactory factory)
         var black = Data(await senseLink.GetGroupsAsync(new GetGroupsInput { Type = 5, DeviceId = 70 }));
         Assert.Equal(1, black.GetProperty("total").GetInt32());
         Assert.Equal(1, black.GetProperty("list")[0].GetProperty("userCount").GetInt32());
-        var second = Data(await senseLink.GetGroupsAsync(new GetGroupsInput { GroupIds = [1, 2], SkipCount = 2, MaxResultCount = 1 }));
+        var second = Data(await senseLink.GetGroupsAsync(new GetGroupsInput { GroupIds = [1, 2], SkipCount = 1, MaxResultCount = 1 }));
         Assert.Equal((2, 2), (second.GetProperty("total").GetInt32(), second.GetProperty("page").GetInt32()));
         Assert.Equal("2", Ids(second.GetProperty("list")));
     }

@@ -52,7 +52,7 @@ public class StaffPayTests(SchoolApiFactory factory)
         var row = Assert.Single((await client.GetFromJsonAsync<PagedResultDto<StaffPayStructureWithNavigationPropertiesDto>>($"{Plans}?staffId={staff.Id}&isPaid=true")).Items);
         Assert.Equal((salary.Id, "spp-nurse"), (Assert.Single(row.Salaries).Id, row.PayStructure.Name));
         await client.PostAsJsonAsync(Plans, new StaffPayStructureCreateDto { StaffId = staff.Id, PayStructureId = structure.Id, BeginDate = new DateTime(2026, 2, 1), EndDate = new DateTime(2026, 2, 28) });
-        var summary = await client.GetFromJsonAsync<StaffPayStructureSummaryDto>($"{Plans}/summary?staffId={staff.Id}");
+        var summary = await client.GetFromJsonAsync<StaffPayStructureSummaryDto>($"{Plans}/summary?staffId={staff.Id}&skipCount=1");
         Assert.Equal((9200m, 9100m, 4300m), (summary.EstimatedCostSubTotal, summary.CurrentCostSubTotal, summary.ActualCostSubTotal));
 
         Assert.Equal("spp-Chen", Assert.Single((await client.GetFromJsonAsync<PagedResultDto<LookupDto<Guid>>>($"{Plans}/staff-lookup?filter=spp-")).Items).DisplayName);
@@ -90,7 +90,7 @@ public class StaffPayTests(SchoolApiFactory factory)
 
         var synced = await (await client.PostAsync($"{Costs}/sync-cost/{cost.Id}", null)).Content.ReadFromJsonAsync<SyncCostResultDto>();
         Assert.Equal((60000m, 0m), (synced.CurrentCost, synced.ActualCost));
-        var summary = await client.GetFromJsonAsync<StaffAnnualCostSummaryDto>($"{Costs}/summary?staffId={staff.Id}");
+        var summary = await client.GetFromJsonAsync<StaffAnnualCostSummaryDto>($"{Costs}/summary?staffId={staff.Id}&skipCount=1");
         Assert.Equal((60000m, 60000m), (summary.EstimatedCostSubTotal, summary.CurrentCostSubTotal));
     }
 

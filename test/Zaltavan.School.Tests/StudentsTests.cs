@@ -102,6 +102,7 @@ public class StudentsTests(SchoolApiFactory factory)
         var (math, art, music) = (await ClassAsync("stu-math"), await ClassAsync("stu-art"), await ClassAsync("stu-music"));
         var li = await PostAsync<StudentDto>(Url, new StudentCreateDto { Surname = "Li", Name = "Lei", FullName = "stu-Li Lei", PhoneNumber = "13600000001", ClassId = math, IsCreateUser = true });
         Assert.Equal(li.Id, (await GetAsync<StudentDto>($"{Url}/by-user/{li.AppUserId}")).Id);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await factory.Client("13600000001", "1q2w3E!").GetAsync(Url)).StatusCode);
         Assert.Equal("Username '13600000001' is already taken.", await RefusedAsync(await _client.PostAsJsonAsync(Url, new StudentCreateDto { FullName = "stu-Li Two", PhoneNumber = "13600000001", IsCreateUser = true })));
         var listed = Assert.Single((await GetAsync<PagedResultDto<StudentWithNavigationPropertiesDto>>($"{Url}?filterText=stu-Li")).Items);
         Assert.Equal((10, "stu-math", true), (listed.PointsBalance, Assert.Single(listed.StudentClasses).ClassName, listed.StudentClasses[0].IsMajor));
@@ -122,10 +123,12 @@ public class StudentsTests(SchoolApiFactory factory)
         var account = new StudentUpdateDto { FullName = "stu-Wang", PhoneNumber = "13600000003", IsReCreateUser = true, ConcurrencyStamp = wang.ConcurrencyStamp };
         var withAccount = await (await _client.PutAsJsonAsync($"{Url}/{wang.Id}", account)).Content.ReadFromJsonAsync<StudentDto>();
         Assert.Equal("13600000003", (await GetAsync<StudentWithNavigationPropertiesDto>($"{Url}/with-navigation-properties/{wang.Id}")).AppUser.UserName);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await factory.Client("13600000003", "1q2w3E!").GetAsync(Url)).StatusCode);
         (account.IsReCreateUser, account.AppUserId) = (false, withAccount.AppUserId);
         Assert.Equal(HttpStatusCode.Conflict, (await _client.PutAsJsonAsync($"{Url}/{wang.Id}", account)).StatusCode);
-        account.ConcurrencyStamp = null;
+        (account.ConcurrencyStamp, account.PhoneNumber) = (null, null);
         Assert.Equal(HttpStatusCode.OK, (await _client.PutAsJsonAsync($"{Url}/{wang.Id}", account)).StatusCode);
+        Assert.Equal("13600000003", (await GetAsync<StudentWithNavigationPropertiesDto>($"{Url}/with-navigation-properties/{wang.Id}")).AppUser.UserName);
 
         var again = await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "stu-Li Again", AppUserId = li.AppUserId });
         Assert.Equal(again.Id, (await GetAsync<StudentDto>($"{Url}/by-user/{li.AppUserId}")).Id);
@@ -193,9 +196,9 @@ public class StudentsTests(SchoolApiFactory factory)
         var sun = await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "exp-Sun", Gender = Gender.Female, ClassId = await ClassAsync("exp-class") });
         await _client.PostAsJsonAsync("api/app/contact-persons", new ContactPersonCreateDto { FullName = "exp-Mother", PhoneNumber = "13655500022", StudentId = sun.Id });
         static string Cells(IDictionary<string, object> row, params string[] columns) => string.Join("|", columns.Select(c => row[c]));
-        var student = Assert.Single(await ExcelRowsAsync(await GetAsync<FileDto>($"{Url}/as-excel-file?filterText=exp-")));
+        var student = Assert.Single(await ExcelRowsAsync(await GetAsync<FileDto>($"{Url}/as-excel-file?filterText=exp-&skipCount=1")));
         Assert.Equal("exp-Sun|Female|exp-class|exp-class", Cells(student, "Full name", "Gender", "Major class", "Classes"));
-        var contact = Assert.Single(await ExcelRowsAsync(await GetAsync<FileDto>($"{Url}/contact-persons-as-excel-file?filterText=exp-")));
+        var contact = Assert.Single(await ExcelRowsAsync(await GetAsync<FileDto>($"{Url}/contact-persons-as-excel-file?filterText=exp-&skipCount=1")));
         Assert.Equal("exp-Mother|exp-Sun", Cells(contact, "Full name", "Student name"));
     }
 
@@ -248,7 +251,7 @@ public class StudentsTests(SchoolApiFactory factory)
         Assert.True(System.IO.File.Exists(System.IO.Path.Combine(folder, "crt-one", DateTime.Now.ToString("yyyy-MM-dd"), png.FileName)));
 
         await PostAsync<StudentDto>(Url, new StudentCreateDto { FullName = "crt-Niu" });
-        var zip = await PostAsync<FileDto>($"{Url}/certificates", new GetStudentCertificatesInput { FilterText = "crt-", CertificateType = CertificateType.Graduation });
+        var zip = await PostAsync<FileDto>($"{Url}/certificates", new GetStudentCertificatesInput { FilterText = "crt-", CertificateType = CertificateType.Graduation, SkipCount = 1 });
         var bytes = await _client.GetByteArrayAsync($"api/app/temp-files/stream?fileName={zip.FileName}&fileType={zip.FileType}&fileToken={zip.FileToken}");
         Assert.Equal(2, new ZipArchive(new System.IO.MemoryStream(bytes)).Entries.Count(e => e.Name.EndsWith(".png")));
 

@@ -25,10 +25,8 @@ public class ContactPersonExcelExporter : SchoolAppService, ITransientDependency
     public FileDto ExportToFile(List<ContactPersonWithNavigationPropertiesDto> contactPeople)
     {
         using var workbook = new XLWorkbook();
-        // The sheet takes its name from the "RoomBunks" localization key, the same key the room
-        // bunks export uses.
         IXLWorksheet worksheet =
-            workbook.Worksheets.Add(L["RoomBunks"]);
+            workbook.Worksheets.Add(L["ContactPersons"]);
 
         var currentRow = 1;
         worksheet.Cell(currentRow, 1).Value = L["FullName"];
@@ -58,16 +56,13 @@ public class ContactPersonExcelExporter : SchoolAppService, ITransientDependency
 
         var fileContent = stream.ToArray();
 
-        // The name stamp uses minutes and seconds but no hour, so two exports in the same minute
-        // and second on one day get the same name.
-        var fileDto = new FileDto($"contact-people-{Clock.Now:yyyy-MM-dd-mm-ss}.xlsx",
+        var fileDto = new FileDto($"contact-people-{Clock.Now:yyyy-MM-dd-HH-mm-ss}.xlsx",
             "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
 
         fileDto.FileContent = fileContent;
 
-        // The returned task is not awaited, so the method returns before the cache write is known
-        // to have finished.
-        _tempFileCacheManager.SetFileAsync(fileDto.FileToken, fileDto.FileContent);
+        // The cache write is waited for, so the file is there when the token comes back.
+        _tempFileCacheManager.SetFileAsync(fileDto.FileToken, fileDto.FileContent).GetAwaiter().GetResult();
 
         return fileDto;
     }

@@ -77,13 +77,13 @@ public class RoomBunksExcelExporter : SchoolAppService, ITransientDependency, IR
 
         var fileContent = stream.ToArray();
 
-        var fileDto = new FileDto($"room-bunks-{Clock.Now:yyyy-MM-dd-mm-ss}.xlsx",
+        var fileDto = new FileDto($"room-bunks-{Clock.Now:yyyy-MM-dd-HH-mm-ss}.xlsx",
             "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
 
         fileDto.FileContent = fileContent;
 
-        // Not awaited, as in the contact person export.
-        _tempFileCacheManager.SetFileAsync(fileDto.FileToken, fileDto.FileContent);
+        // Waited for, as in the contact person export.
+        _tempFileCacheManager.SetFileAsync(fileDto.FileToken, fileDto.FileContent).GetAwaiter().GetResult();
 
         return fileDto;
     }
