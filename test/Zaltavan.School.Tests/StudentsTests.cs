@@ -259,11 +259,19 @@ public class StudentsTests(SchoolApiFactory factory)
         var notice = await PostAsync<FileDto>($"{Url}/certificates", new GetStudentCertificatesInput { FilterText = "crb-", CertificateType = CertificateType.Other });
         Assert.EndsWith(".txt", notice.FileName);
         var batchZip = System.IO.Path.Combine(folder, System.IO.Path.ChangeExtension(notice.FileName, ".zip"));
-        for (var waited = 0; !System.IO.File.Exists(batchZip) && waited < 300; waited++)
+        ZipArchive batch = null;
+        for (var waited = 0; batch == null && waited < 300; waited++)
         {
-            await Task.Delay(1000);
+            try
+            {
+                batch = ZipFile.OpenRead(batchZip);
+            }
+            catch (Exception e) when (e is System.IO.IOException or System.IO.InvalidDataException)
+            {
+                await Task.Delay(1000);
+            }
         }
 
-        Assert.Equal(21, ZipFile.OpenRead(batchZip).Entries.Count(e => e.Name.EndsWith(".png")));
+        Assert.Equal(21, batch.Entries.Count(e => e.Name.EndsWith(".png")));
     }
 }
