@@ -79,7 +79,6 @@ namespace Zaltavan.School.Approvals
             _approverRepository = approverRepository;
             _approvalRecordRepository = approvalRecordRepository;
 
-            _studentRepository = studentRepository;
             _studentManager = studentManager;
             _tempFileCacheManager = tempFileCacheManager;
             _settingProvider = settingProvider;
@@ -127,7 +126,7 @@ namespace Zaltavan.School.Approvals
             {
                 // The stay is measured from the check-in date, or from the student's creation time
                 // when no check-in date was recorded.
-                beginTime = student.CheckInDate == null ? student.CreationTime : student.CheckInDate.GetValueOrDefault();
+                beginTime = student.CheckInDate ?? student.CreationTime;
             }
 
             // Example: check-in 2020-09-01 00:00 and checkout 2023-06-30 00:00 give a TimeSpan of
@@ -141,18 +140,18 @@ namespace Zaltavan.School.Approvals
             string[] sectionList1 = descriptionSection1.Split("\r\n");
             // The random index chooses which configured line fills the last placeholder, so
             // wording varies per call.
-            int radomVal = RandomHelper.GetRandom(sectionList1.Length);
-            string descriptionRandom2 = sectionList1[radomVal];
+            int randomIndex = RandomHelper.GetRandom(sectionList1.Length);
+            string section1Line = sectionList1[randomIndex];
             // The placeholder receives begin date, checkout date, whole days and whole hours, then
             // the chosen line. Convert.ToInt32 rounds to nearest, with ties to even, rather than
             // truncating: 1032.5 days becomes 1032, and 1033.5 becomes 1034.
-            result.Description1 = L["LeaveSchoolDescription1PlaceHolder", beginTime.ToString("D"), result.LeaveSchool.CheckoutTime.ToString("D"), Convert.ToInt32(timeSpan.TotalDays), Convert.ToInt32(timeSpan.TotalHours), descriptionRandom2];
+            result.Description1 = L["LeaveSchoolDescription1PlaceHolder", beginTime.ToString("D"), result.LeaveSchool.CheckoutTime.ToString("D"), Convert.ToInt32(timeSpan.TotalDays), Convert.ToInt32(timeSpan.TotalHours), section1Line];
 
             string[] sectionList2 = descriptionSection2.Split("\r\n");
-            radomVal = RandomHelper.GetRandom(sectionList2.Length);
-            string descriptionRandom4 = sectionList2[radomVal];
+            randomIndex = RandomHelper.GetRandom(sectionList2.Length);
+            string section2Line = sectionList2[randomIndex];
             // Description2 is the randomly chosen line by itself, with no formatting applied.
-            result.Description2 = descriptionRandom4;
+            result.Description2 = section2Line;
 
             return result;
         }
@@ -409,14 +408,14 @@ namespace Zaltavan.School.Approvals
                 {
                     if (!input.ApproverUserIds.Contains(existingApproverUserId))
                     {
-                        var approverQuery1 = from a in await _approverRepository.GetQueryableAsync()
-                                             where a.ApprovalId == leaveSchool.Id && a.ApproverId == existingApproverUserId
-                                             select a;
+                        var removedApproverQuery = from a in await _approverRepository.GetQueryableAsync()
+                                                   where a.ApprovalId == leaveSchool.Id && a.ApproverId == existingApproverUserId
+                                                   select a;
 
                         // One query runs per removed user. FirstOrDefault takes a single row, so
                         // if the same user appears twice for this record, only one of those rows
                         // is deleted.
-                        var approver = await AsyncExecuter.FirstOrDefaultAsync(approverQuery1);
+                        var approver = await AsyncExecuter.FirstOrDefaultAsync(removedApproverQuery);
                         if (approver != null)
                         {
                             deletingApprovers.Add(approver);
@@ -461,8 +460,6 @@ namespace Zaltavan.School.Approvals
         /// </summary>
         public virtual async Task<FileDto> GetCertificateAsync(GetCertificateInput input)
         {
-            string fullName = string.Empty;
-            string number = string.Empty;
             string certificateDescription = string.Empty;
             string studentFullName = string.Empty;
             string termName = string.Empty;
@@ -494,7 +491,7 @@ namespace Zaltavan.School.Approvals
             {
                 // Same start rule as the description: the check-in date, otherwise the creation
                 // time.
-                beginTime = studentWithNavigationPropertiesQueryResult.Student.CheckInDate == null ? studentWithNavigationPropertiesQueryResult.Student.CreationTime : studentWithNavigationPropertiesQueryResult.Student.CheckInDate.GetValueOrDefault();
+                beginTime = studentWithNavigationPropertiesQueryResult.Student.CheckInDate ?? studentWithNavigationPropertiesQueryResult.Student.CreationTime;
                 studentFullName = studentWithNavigationPropertiesQueryResult.Student.FullName;
                 if (studentWithNavigationPropertiesQueryResult.Term != null)
                 {
@@ -513,10 +510,8 @@ namespace Zaltavan.School.Approvals
             }
             else
             {
-                checkOutTime = input.CheckOutDate == null ? Clock.Now : input.CheckOutDate.GetValueOrDefault();
+                checkOutTime = input.CheckOutDate ?? Clock.Now;
             }
-
-            var timeSpan = checkOutTime - beginTime;
 
             // Defaults to today's date, with the time of day removed.
             DateTime issueDate = DateTime.Now.Date;
@@ -526,7 +521,7 @@ namespace Zaltavan.School.Approvals
                 // used. For example, 2024-03-01T16:00Z becomes 2024-03-02 on a UTC+8 server.
                 input.IssueDate = input.IssueDate.Value.ToLocalTime();
             }
-            issueDate = input.IssueDate == null ? issueDate : input.IssueDate.GetValueOrDefault();
+            issueDate = input.IssueDate ?? issueDate;
 
             // Each type chooses a text template and a background setting; any unrecognised type is
             // treated as Graduation.
@@ -609,8 +604,8 @@ namespace Zaltavan.School.Approvals
                 var font = SystemFonts.CreateFont("Microsoft YaHei", 11);
                 var fontFilePath = Path.Combine(_appFolderOptions.FontsFolder, "msyh.ttc");
 
-                var font2 = SystemFonts.CreateFont("Microsoft YaHei", 11);
-                var fontFilePath2 = Path.Combine(_appFolderOptions.FontsFolder, "msyh.ttc");
+                var otherFont = SystemFonts.CreateFont("Microsoft YaHei", 11);
+                var otherFontFilePath = Path.Combine(_appFolderOptions.FontsFolder, "msyh.ttc");
 
                 switch (input.CertificateType)
                 {
@@ -634,13 +629,13 @@ namespace Zaltavan.School.Approvals
 
                 // Fonts are loaded from the app's font folder. The system fonts above serve only
                 // as a starting value for when a family is not found in these files.
-                FontCollection myFontCollection = new FontCollection();
-                myFontCollection.AddCollection(fontFilePath);
-                myFontCollection.AddCollection(fontFilePath2);
+                FontCollection fontCollection = new FontCollection();
+                fontCollection.AddCollection(fontFilePath);
+                fontCollection.AddCollection(otherFontFilePath);
 
                 // When found, YaHei 11 regular replaces whatever the switch chose, for every type.
                 // Others therefore ends up with YaHei 11 when the file contains it.
-                if (myFontCollection.TryGet("Microsoft YaHei", out FontFamily fontFamily))
+                if (fontCollection.TryGet("Microsoft YaHei", out FontFamily fontFamily))
                 {
                     font = fontFamily.CreateFont(11, FontStyle.Regular);
                 }
@@ -651,9 +646,9 @@ namespace Zaltavan.School.Approvals
                     case CertificateType.Award:
                         // Only Award then moves on to NSimSun 14 bold, if that family is present
                         // in the loaded files.
-                        if (myFontCollection.TryGet("NSimSun", out FontFamily fontFamily2))
+                        if (fontCollection.TryGet("NSimSun", out FontFamily nSimSunFontFamily))
                         {
-                            font = fontFamily2.CreateFont(14, FontStyle.Bold);
+                            font = nSimSunFontFamily.CreateFont(14, FontStyle.Bold);
                         }
                         break;
                     case CertificateType.Others:
@@ -700,9 +695,9 @@ namespace Zaltavan.School.Approvals
                                 DateConvertToChineseHelper.MonthToUpper(issueDate.Month),
                                 DateConvertToChineseHelper.DayToUpper(issueDate.Day)];
                             img2.Mutate(ctx => ctx.ApplyIssueDate(font, issueDateString, Color.Black, 2700));
-                            // font2 is the system YaHei at size 11. When no serial template or
+                            // otherFont is the system YaHei at size 11. When no serial template or
                             // number exists, this draws an empty string.
-                            img2.Mutate(ctx => ctx.ApplyScalingWaterMark(font2, certificateSerialNumber, Color.Black, 750, false));
+                            img2.Mutate(ctx => ctx.ApplyScalingWaterMark(otherFont, certificateSerialNumber, Color.Black, 750, false));
                             break;
                         case CertificateType.Others:
                             break;
@@ -755,8 +750,6 @@ namespace Zaltavan.School.Approvals
         /// </summary>
         public virtual async Task<FileDto> CreateCertificateAsync(CreateCertificateInput input)
         {
-            string fullName = string.Empty;
-            string number = string.Empty;
             string certificateDescription = string.Empty;
             string studentFullName = string.Empty;
             string termName = string.Empty;
@@ -767,7 +760,7 @@ namespace Zaltavan.School.Approvals
 
             var certificateSerialNumberPlaceHolder = await _settingProvider.GetOrNullAsync("School.LeaveSchool.CertificateSerialNumber");
             var certificateSerialNumber = string.Empty;
-            var CertificateIssuingAuthority = await _settingProvider.GetOrNullAsync("School.LeaveSchool.CertificateIssuingAuthority");
+            var certificateIssuingAuthority = await _settingProvider.GetOrNullAsync("School.LeaveSchool.CertificateIssuingAuthority");
 
             var remark = string.Empty;
 
@@ -782,7 +775,7 @@ namespace Zaltavan.School.Approvals
 
             if (studentWithNavigationPropertiesQueryResult != null)
             {
-                beginTime = studentWithNavigationPropertiesQueryResult.Student.CheckInDate == null ? studentWithNavigationPropertiesQueryResult.Student.CreationTime : studentWithNavigationPropertiesQueryResult.Student.CheckInDate.GetValueOrDefault();
+                beginTime = studentWithNavigationPropertiesQueryResult.Student.CheckInDate ?? studentWithNavigationPropertiesQueryResult.Student.CreationTime;
                 studentFullName = studentWithNavigationPropertiesQueryResult.Student.FullName;
                 if (studentWithNavigationPropertiesQueryResult.Term != null)
                 {
@@ -803,17 +796,15 @@ namespace Zaltavan.School.Approvals
             }
             else
             {
-                checkOutTime = input.CheckOutDate == null ? Clock.Now : input.CheckOutDate.GetValueOrDefault();
+                checkOutTime = input.CheckOutDate ?? Clock.Now;
             }
-
-            var timeSpan = checkOutTime - beginTime;
 
             DateTime issueDate = DateTime.Now.Date;
             if (input.IssueDate != null)
             {
                 input.IssueDate = input.IssueDate.Value.ToLocalTime();
             }
-            issueDate = input.IssueDate == null ? issueDate : input.IssueDate.GetValueOrDefault();
+            issueDate = input.IssueDate ?? issueDate;
 
             switch (input.CertificateType)
             {
@@ -885,8 +876,8 @@ namespace Zaltavan.School.Approvals
                 var font = SystemFonts.CreateFont("Microsoft YaHei", 11);
                 var fontFilePath = Path.Combine(_appFolderOptions.FontsFolder, "msyh.ttc");
 
-                var font2 = SystemFonts.CreateFont("Microsoft YaHei", 11);
-                var fontFilePath2 = Path.Combine(_appFolderOptions.FontsFolder, "msyh.ttc");
+                var otherFont = SystemFonts.CreateFont("Microsoft YaHei", 11);
+                var otherFontFilePath = Path.Combine(_appFolderOptions.FontsFolder, "msyh.ttc");
 
                 switch (input.CertificateType)
                 {
@@ -908,11 +899,11 @@ namespace Zaltavan.School.Approvals
                         break;
                 }
 
-                FontCollection myFontCollection = new FontCollection();
-                myFontCollection.AddCollection(fontFilePath);
-                myFontCollection.AddCollection(fontFilePath2);
+                FontCollection fontCollection = new FontCollection();
+                fontCollection.AddCollection(fontFilePath);
+                fontCollection.AddCollection(otherFontFilePath);
 
-                if (myFontCollection.TryGet("Microsoft YaHei", out FontFamily fontFamily))
+                if (fontCollection.TryGet("Microsoft YaHei", out FontFamily fontFamily))
                 {
                     font = fontFamily.CreateFont(11, FontStyle.Regular);
                 }
@@ -921,9 +912,9 @@ namespace Zaltavan.School.Approvals
                     case CertificateType.Graduation:
                         break;
                     case CertificateType.Award:
-                        if (myFontCollection.TryGet("NSimSun", out FontFamily fontFamily2))
+                        if (fontCollection.TryGet("NSimSun", out FontFamily nSimSunFontFamily))
                         {
-                            font = fontFamily2.CreateFont(14, FontStyle.Bold);
+                            font = nSimSunFontFamily.CreateFont(14, FontStyle.Bold);
                         }
                         break;
                     case CertificateType.Others:
@@ -956,15 +947,15 @@ namespace Zaltavan.School.Approvals
                             img2.Mutate(ctx => ctx.ApplyScalingWaterMark(font, issueDate.ToString("yyyy-MM-dd"), Color.Black, 750, false));
                             break;
                         case CertificateType.Award:
-                            if (!string.IsNullOrEmpty(CertificateIssuingAuthority))
+                            if (!string.IsNullOrEmpty(certificateIssuingAuthority))
                             {
-                                img2.Mutate(ctx => ctx.ApplyIssuingAuthority(font, CertificateIssuingAuthority, Color.Black, 2700));
+                                img2.Mutate(ctx => ctx.ApplyIssuingAuthority(font, certificateIssuingAuthority, Color.Black, 2700));
                             }
                             var issueDateString = L["XyearXmonthXday", DateConvertToChineseHelper.NumberToUpper(issueDate.Year),
                                 DateConvertToChineseHelper.MonthToUpper(issueDate.Month),
                                 DateConvertToChineseHelper.DayToUpper(issueDate.Day)];
                             img2.Mutate(ctx => ctx.ApplyIssueDate(font, issueDateString, Color.Black, 2700));
-                            img2.Mutate(ctx => ctx.ApplyScalingWaterMark(font2, certificateSerialNumber, Color.Black, 750, false));
+                            img2.Mutate(ctx => ctx.ApplyScalingWaterMark(otherFont, certificateSerialNumber, Color.Black, 750, false));
                             break;
                         case CertificateType.Others:
                             break;

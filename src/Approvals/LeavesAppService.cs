@@ -85,8 +85,7 @@ namespace Zaltavan.School.Approvals
                     item.ActualDuration = (item.Leave.ClosedTime.Value - item.Leave.BeginTime).TotalHours;
                 }
                 // The applicant user is loaded per item. It stays null if no user has that id.
-                var dt = await _appUserRepository.FirstOrDefaultAsync(e => e.Id == item.Leave.ApplicantId);
-                item.AppUser = dt;
+                item.AppUser = await _appUserRepository.FirstOrDefaultAsync(e => e.Id == item.Leave.ApplicantId);
             }
             return new PagedResultDto<LeaveWithNavigationPropertiesDto>
             {
@@ -102,8 +101,8 @@ namespace Zaltavan.School.Approvals
             // An empty applicant id skips the user lookup, so AppUser stays unset.
             if (result.Leave.ApplicantId != Guid.Empty)
             {
-                var by = await _appUserRepository.GetAsync(result.Leave.ApplicantId);
-                result.AppUser = ObjectMapper.Map<IdentityUser, IdentityUserDto>(by);
+                var appUser = await _appUserRepository.GetAsync(result.Leave.ApplicantId);
+                result.AppUser = ObjectMapper.Map<IdentityUser, IdentityUserDto>(appUser);
             }
             return result;
         }
@@ -131,10 +130,10 @@ namespace Zaltavan.School.Approvals
                             x.LeaveState < LeaveStatus.Returned)
                         .OrderByDescending(x => x.CreationTime);
 
-                    var dt = await AsyncExecuter.FirstOrDefaultAsync(leaveQuery);
-                    if(dt != null)
+                    var activeLeave = await AsyncExecuter.FirstOrDefaultAsync(leaveQuery);
+                    if(activeLeave != null)
                     {
-                        result = ObjectMapper.Map<Leave, LeaveDto>(dt);
+                        result = ObjectMapper.Map<Leave, LeaveDto>(activeLeave);
                     }
                     
                 }
@@ -254,7 +253,7 @@ namespace Zaltavan.School.Approvals
                 EndTime = leave.EndTime,
                 Duration = leave.Duration,
                 DurationLocalizedName = (leave.EndTime - leave.BeginTime).TotalHours > 1 ?
-                    L["XhourXminute", ((int)(leave.EndTime - leave.BeginTime).TotalHours).ToString("N0"), ((leave.EndTime - leave.BeginTime).Minutes).ToString()] :
+                    L["XhourXminute", ((int)(leave.EndTime - leave.BeginTime).TotalHours).ToString("N0"), (leave.EndTime - leave.BeginTime).Minutes.ToString()] :
                     L["Xminute", (leave.EndTime - leave.BeginTime).TotalMinutes.ToString("N0")],
                 CreatorUserId = leave.CreatorId,
                 ClosedTime = leave.ClosedTime
@@ -288,17 +287,17 @@ namespace Zaltavan.School.Approvals
                     .Where(l => l.CreationTime >= Clock.Now.Date)
                     .OrderByDescending(l => l.CreationTime);
 
-                var by = await AsyncExecuter.FirstOrDefaultAsync(lastLeaveQuery);
+                var lastLeave = await AsyncExecuter.FirstOrDefaultAsync(lastLeaveQuery);
                 var startNumber = 0;
                 string snPrefix = (Clock.Now.Year.ToString() + CommonHelper.FillZero(Clock.Now.Month, 2) + CommonHelper.FillZero(Clock.Now.Day, 2));
-                if(by != null)
+                if(lastLeave != null)
                 {
-                    var sNumber = by.Number;
-                    if (!string.IsNullOrEmpty(sNumber))
+                    var lastNumber = lastLeave.Number;
+                    if (!string.IsNullOrEmpty(lastNumber))
                     {
                         // Only the last four characters of the stored number are read as the
                         // counter. A blank number leaves the counter at 0.
-                        startNumber = int.Parse(sNumber.Substring(sNumber.Length - 4, 4));
+                        startNumber = int.Parse(lastNumber.Substring(lastNumber.Length - 4, 4));
                     }
                 }
                 // Applicants with an empty id are skipped and are not counted in the returned
@@ -394,7 +393,7 @@ namespace Zaltavan.School.Approvals
                         EndTime = leave.EndTime,
                         Duration = leave.Duration,
                         DurationLocalizedName = (leave.EndTime - leave.BeginTime).TotalHours > 1 ?
-                            L["XhourXminute", ((int)(leave.EndTime - leave.BeginTime).TotalHours).ToString("N0"), ((leave.EndTime - leave.BeginTime).Minutes).ToString()] :
+                            L["XhourXminute", ((int)(leave.EndTime - leave.BeginTime).TotalHours).ToString("N0"), (leave.EndTime - leave.BeginTime).Minutes.ToString()] :
                             L["Xminute", (leave.EndTime - leave.BeginTime).TotalMinutes.ToString("N0")],
                         CreatorUserId = leave.CreatorId,
                         ClosedTime = leave.ClosedTime
@@ -613,7 +612,7 @@ namespace Zaltavan.School.Approvals
                         ar.ApproverId = ap.Id;
                         approvalRecords.Add(ar);
                     }
-                    else if (existingApproverUserIds.Contains(userId))
+                    else
                     {
                         var approverQueryable = (await _approverRepository.GetQueryableAsync())
                             .Where(a => a.ApprovalId == leave.Id && a.ApproverId == userId);
@@ -665,7 +664,7 @@ namespace Zaltavan.School.Approvals
                     ExtendedTime = leave.EndTime,
                     Duration = (leave.EndTime - endTime).TotalHours,
                     DurationLocalizedName = (leave.EndTime - endTime).TotalHours > 1 ?
-                            L["XhourXminute", ((int)(leave.EndTime - endTime).TotalHours).ToString("N0"), ((leave.EndTime - endTime).Minutes).ToString()] :
+                            L["XhourXminute", ((int)(leave.EndTime - endTime).TotalHours).ToString("N0"), (leave.EndTime - endTime).Minutes.ToString()] :
                             L["Xminute", (leave.EndTime - endTime).TotalMinutes.ToString("N0")],
                     CreatorUserId = CurrentUser.Id
                 }, true, true);
@@ -733,8 +732,8 @@ namespace Zaltavan.School.Approvals
                     DueDuration = leave.Duration,
                     ActualDuration = actualDuration.TotalHours,
                     ActualDurationLocalizedName = actualDuration.TotalHours > 1 ?
-                        L["XhourXminute", ((int)(actualDuration).TotalHours).ToString("N0"), (actualDuration).Minutes.ToString()] :
-                        L["Xminute", (actualDuration).TotalMinutes.ToString("N0")],
+                        L["XhourXminute", ((int)actualDuration.TotalHours).ToString("N0"), actualDuration.Minutes.ToString()] :
+                        L["Xminute", actualDuration.TotalMinutes.ToString("N0")],
                     OperatorUserId = CurrentUser.Id,
                     CompletedTime = Clock.Now
                 }, true, true);
@@ -749,7 +748,7 @@ namespace Zaltavan.School.Approvals
                     // before the update, not from the closed time set above.
                     var timeSpan = Clock.Now - leaveState.Leave.EndTime;
 
-                    string leaveDuration = L["Xhour", timeSpan.TotalHours.ToString("N2")];
+                    string overdueDuration = L["Xhour", timeSpan.TotalHours.ToString("N2")];
 
 
                     // 计算延迟返校应该扣除的积分
@@ -782,7 +781,7 @@ namespace Zaltavan.School.Approvals
                     {
                         // Deductions are written only for students that have a linked user.
                         if(student.AppUserId.HasValue)
-                            await _rewardPointsManager.AddRewardPointsHistoryEntryAsync(student.TenantId, (Guid)student.AppUserId, actualLeaveDeductPoints, L["RewardPointsReducedByDelayedLeaveBack", leaveState!.Leave.Number, leaveDuration, Math.Abs(actualLeaveDeductPoints)]);
+                            await _rewardPointsManager.AddRewardPointsHistoryEntryAsync(student.TenantId, (Guid)student.AppUserId, actualLeaveDeductPoints, L["RewardPointsReducedByDelayedLeaveBack", leaveState.Leave.Number, overdueDuration, Math.Abs(actualLeaveDeductPoints)]);
                     }
 
                     // 计算【超过多少小时】扣除多少积分的设置
@@ -801,7 +800,7 @@ namespace Zaltavan.School.Approvals
                     if (additionalPoints < 0)
                     {
                         if (student.AppUserId.HasValue)
-                            await _rewardPointsManager.AddRewardPointsHistoryEntryAsync(student.TenantId, (Guid)student.AppUserId, additionalPoints, L["RewardPointsAdditionalReducedByDelayedLeaveBack", leaveState!.Leave.Number, overHoursSetting, Math.Abs(additionalPoints)]);
+                            await _rewardPointsManager.AddRewardPointsHistoryEntryAsync(student.TenantId, (Guid)student.AppUserId, additionalPoints, L["RewardPointsAdditionalReducedByDelayedLeaveBack", leaveState.Leave.Number, overHoursSetting, Math.Abs(additionalPoints)]);
                     }
                 }
             });

@@ -214,7 +214,7 @@ public class FollowAppService : SchoolAppService, IFollowAppService
             await _distributedEventBus.PublishAsync(new FollowCreatedEto
             {
                 TenantId = follow.TenantId,
-                TenantName = CurrentTenant.Name!,
+                TenantName = CurrentTenant.Name,
                 StudentId = follow.StudentId,
                 AppUserId = follow.AppUserId,
                 Record = follow.Record,

@@ -5,8 +5,5 @@ namespace Zaltavan.School.Contacts.Exporting;
 
 public interface IContactPersonExcelExporter
 {
-    /// <summary>
-    /// The parameter is named roomBunks but holds contact people.
-    /// </summary>
-    FileDto ExportToFile(List<ContactPersonWithNavigationPropertiesDto> roomBunks);
+    FileDto ExportToFile(List<ContactPersonWithNavigationPropertiesDto> contactPeople);
 }
