@@ -1,6 +1,6 @@
 namespace Zaltavan.School.Approvals
 {
-    // Open leaves (not yet returned) are numbered up to 15: the student list counts (int)LeaveState <= 15 as open.
+    // Open leaves (not yet returned) are numbered up to Overdue: the student list counts LeaveState <= Overdue as open.
     public enum LeaveStatus
     {
         NotLeave = 0,

@@ -85,7 +85,7 @@ namespace Zaltavan.School.Students
             ILeaveSchoolRepository leaveSchoolRepository,
             IStudentClassRepository studentClassRepository,
             IStudentClassHistoryRepository studentClassHistoryRepository,
-            IRoomRepository roomRepositoy,
+            IRoomRepository roomRepository,
             IBunkRepository bunkRepository,
             IReferralRepository referralRepository,
             IEntityTagRepository entityTagRepository,
@@ -112,7 +112,7 @@ namespace Zaltavan.School.Students
             _leaveSchoolRepository = leaveSchoolRepository;
             _studentClassRepository = studentClassRepository;
             _studentClassHistoryRepository = studentClassHistoryRepository;
-            _roomRepository = roomRepositoy;
+            _roomRepository = roomRepository;
             _bunkRepository = bunkRepository;
             _referralRepository = referralRepository;
 
@@ -344,14 +344,14 @@ namespace Zaltavan.School.Students
             {
                 if (item != null)
                 {
-                    var query = new GetContactPersonsInput()
+                    var getInput = new GetContactPersonsInput()
                     {
                         StudentId = item.Student.Id,
                         MaxResultCount = int.MaxValue
                     };
 
                     var list = await _contactPersonRepository.GetListWithNavigationPropertiesAsync(
-                        query.FilterText, query.Name, query.Surname, query.FullName, query.ContactPersonType, query.PhoneNumber, query.Description, query.IsPrimary, query.DisplayOrderMin, query.DisplayOrderMax, query.StudentId, query.Sorting, query.MaxResultCount, query.SkipCount);
+                        getInput.FilterText, getInput.Name, getInput.Surname, getInput.FullName, getInput.ContactPersonType, getInput.PhoneNumber, getInput.Description, getInput.IsPrimary, getInput.DisplayOrderMin, getInput.DisplayOrderMax, getInput.StudentId, getInput.Sorting, getInput.MaxResultCount, getInput.SkipCount);
 
                     contactPeople.AddRange(list);
 
@@ -376,8 +376,8 @@ namespace Zaltavan.School.Students
 
             if (result.Student.AppUserId != null)
             {
-                var student = await _appUserRepository.GetAsync((Guid)result.Student.AppUserId);
-                result.AppUser = ObjectMapper.Map<IdentityUser, IdentityUserDto>(student);
+                var appUser = await _appUserRepository.GetAsync((Guid)result.Student.AppUserId);
+                result.AppUser = ObjectMapper.Map<IdentityUser, IdentityUserDto>(appUser);
             }
 
             return result;
@@ -605,14 +605,14 @@ namespace Zaltavan.School.Students
 
             if (input.FileIds.Count > 0)
             {
-                var dtos = new AttachmentCreateBulkDto()
+                var createInput = new AttachmentCreateBulkDto()
                 {
                     EntityId = student.Id,
                     EntityType = "Student",
                     FileIds = input.FileIds
                 };
 
-                await CreateAttachmentsAsync(dtos);
+                await CreateAttachmentsAsync(createInput);
             }
 
 
@@ -798,24 +798,24 @@ namespace Zaltavan.School.Students
 
             if (student.AppUserId != null)
             {
-                var userUser = await _appUserRepository.GetAsync((Guid)student.AppUserId);
-                if (userUser != null && originalStudentUserId != null && userUser.Id == (Guid)originalStudentUserId)
+                var user = await _appUserRepository.GetAsync((Guid)student.AppUserId);
+                if (user != null && originalStudentUserId != null && user.Id == (Guid)originalStudentUserId)
                 {
-                    if (userUser.Surname != student.Surname || userUser.Name != student.Name)
+                    if (user.Surname != student.Surname || user.Name != student.Name)
                     {
-                        userUser.Surname = student.Surname;
-                        userUser.Name = student.Name;
-                        (await UserManager.UpdateAsync(userUser)).CheckErrors();
+                        user.Surname = student.Surname;
+                        user.Name = student.Name;
+                        (await UserManager.UpdateAsync(user)).CheckErrors();
                     }
 
-                    if (userUser.PhoneNumber != student.PhoneNumber)
+                    if (user.PhoneNumber != student.PhoneNumber)
                     {
                         if (!string.IsNullOrWhiteSpace(student.PhoneNumber))
                         {
-                            (await UserManager.SetUserNameAsync(userUser, student.PhoneNumber)).CheckErrors();
-                            (await UserManager.SetEmailAsync(userUser, student.PhoneNumber + "@student-mail.example")).CheckErrors();
+                            (await UserManager.SetUserNameAsync(user, student.PhoneNumber)).CheckErrors();
+                            (await UserManager.SetEmailAsync(user, student.PhoneNumber + "@student-mail.example")).CheckErrors();
                         }
-                        (await UserManager.SetPhoneNumberAsync(userUser, student.PhoneNumber)).CheckErrors();
+                        (await UserManager.SetPhoneNumberAsync(user, student.PhoneNumber)).CheckErrors();
                     }
 
 
@@ -896,14 +896,14 @@ namespace Zaltavan.School.Students
 
             if (input.FileIds.Count > 0)
             {
-                var dtos = new AttachmentCreateBulkDto()
+                var createInput = new AttachmentCreateBulkDto()
                 {
                     EntityId = student.Id,
                     EntityType = "Student",
                     FileIds = input.FileIds
                 };
 
-                await CreateAttachmentsAsync(dtos);
+                await CreateAttachmentsAsync(createInput);
             }
 
            
@@ -958,13 +958,13 @@ namespace Zaltavan.School.Students
 
             await _attachmentRepository.InsertManyAsync(attachments, autoSave: true);
 
-            var query = new GetAttachmentsInput()
+            var getInput = new GetAttachmentsInput()
             {
                 EntityId = input.EntityId,
                 EntityType = "Student"
             };
 
-            var items = await _attachmentRepository.GetListAsync(query.FilterText, query.Name, query.Description, query.EntityType, query.EntityId, query.Group, query.FileId, query.MimeType, query.DisplayOrderMin, query.DisplayOrderMax, null, int.MaxValue);
+            var items = await _attachmentRepository.GetListAsync(getInput.FilterText, getInput.Name, getInput.Description, getInput.EntityType, getInput.EntityId, getInput.Group, getInput.FileId, getInput.MimeType, getInput.DisplayOrderMin, getInput.DisplayOrderMax, null, int.MaxValue);
 
             return ObjectMapper.Map<List<Attachment>, List<AttachmentDto>>(items);
         }

@@ -291,7 +291,7 @@ namespace Zaltavan.School.Students
                 throw new AbpAuthorizationException("Invalid download token: " + input.DownloadToken);
             }
 
-            var practicePathOption = new OpenXmlConfiguration()
+            var configuration = new OpenXmlConfiguration()
             {
                 TableStyles = TableStyles.None
             };
@@ -301,7 +301,7 @@ namespace Zaltavan.School.Students
             };
 
             var memoryStream = new MemoryStream();
-            await memoryStream.SaveAsAsync(studentSourceData, printHeader: true, configuration: practicePathOption);
+            await memoryStream.SaveAsAsync(studentSourceData, printHeader: true, configuration: configuration);
             memoryStream.Seek(0, SeekOrigin.Begin);
             return new RemoteStreamContent(memoryStream, "ImportStudentSampleExcelFile.xlsx", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
         }
@@ -357,8 +357,8 @@ namespace Zaltavan.School.Students
                         State = item.State,
                         Nationality = item.Nationality,
                         IsActive = item.IsActive,
-                        RegisteredResidence = item.RegisteredResidence?.Length > 128 ? item.RegisteredResidence?.Substring(0, 128) : item.RegisteredResidence,
-                        Remark = item.Remark?.Length > 256 ? item.Remark?.Substring(0, 256) : item.Remark,
+                        RegisteredResidence = item.RegisteredResidence?.Length > StudentConsts.RegisteredResidenceMaxLength ? item.RegisteredResidence?.Substring(0, StudentConsts.RegisteredResidenceMaxLength) : item.RegisteredResidence,
+                        Remark = item.Remark?.Length > StudentConsts.RemarkMaxLength ? item.Remark?.Substring(0, StudentConsts.RemarkMaxLength) : item.Remark,
                         Birthday = item.Birthday,
                         ProfessionalCourseAppraisal = item.ProfessionalCourseAppraisal,
                         LiteracyCourseAppraisal = item.LiteracyCourseAppraisal,
@@ -503,20 +503,19 @@ namespace Zaltavan.School.Students
                 {
                     var bytes = new byte[fs.Length];
 
-                    var n = (int)fs.Length;
+                    var bytesToRead = (int)fs.Length;
                     var readLength = 0;
-                    while (n > 0)
+                    while (bytesToRead > 0)
                     {
-                        var l = fs.Read(bytes, readLength, n);
-                        if (l == 0)
+                        var bytesRead = fs.Read(bytes, readLength, bytesToRead);
+                        if (bytesRead == 0)
                         {
                             break;
                         }
-                        readLength += l;
-                        n -= l;
+                        readLength += bytesRead;
+                        bytesToRead -= bytesRead;
                     }
 
-                    n = bytes.Length;
                     using (var ms = new MemoryStream(bytes))
                     {
                         file.FileContent = ms.ToArray();
@@ -637,10 +636,10 @@ namespace Zaltavan.School.Students
 
             #region 字体设置
 
-            var certificateBackgroundImageParh = Path.Combine(_appFolderOptions.ImagesFolder, certificateBackgroundImage);
+            var certificateBackgroundImagePath = Path.Combine(_appFolderOptions.ImagesFolder, certificateBackgroundImage);
             var stampImagePath = Path.Combine(_appFolderOptions.ImagesFolder, stampImage);
 
-            using (var img = Image.Load(certificateBackgroundImageParh))
+            using (var img = Image.Load(certificateBackgroundImagePath))
             {
                 Font titleFont = SystemFonts.CreateFont("Microsoft YaHei", 11);
                 string fontFilePath = Path.Combine(_appFolderOptions.FontsFolder, "msyh.ttc");
@@ -683,9 +682,9 @@ namespace Zaltavan.School.Students
                     case CertificateType.Graduation:
                         break;
                     case CertificateType.ProgressAward:
-                        if (fontCollection.TryGet("NSimSun", out var nSimSunfontFamily))
+                        if (fontCollection.TryGet("NSimSun", out var nSimSunFontFamily))
                         {
-                            titleFont = nSimSunfontFamily.CreateFont(14, FontStyle.Bold);
+                            titleFont = nSimSunFontFamily.CreateFont(14, FontStyle.Bold);
                         }
 
                         break;
@@ -698,7 +697,7 @@ namespace Zaltavan.School.Students
 
                 #region 设置水印
 
-                var fontColor = Color.FromRgb(02, 78, 96);
+                var fontColor = Color.FromRgb(2, 78, 96);
                 float padding = 500f;
                 bool wordWrap = true;
                 switch (input.CertificateType)
@@ -781,14 +780,14 @@ namespace Zaltavan.School.Students
                             Directory.CreateDirectory(folderPath);
                         }
 
-                        var txtFileName = $"{_appFolderOptions.ImagesFolder}/certificates/{tenantId}/{input.ZipFileName}/{DateTime.Now.Date:yyyy-MM-dd}/{fileName}";
+                        var filePath = $"{_appFolderOptions.ImagesFolder}/certificates/{tenantId}/{input.ZipFileName}/{DateTime.Now.Date:yyyy-MM-dd}/{fileName}";
 
-                        if (System.IO.File.Exists(txtFileName))
+                        if (System.IO.File.Exists(filePath))
                         {
-                            System.IO.File.Delete(txtFileName);
+                            System.IO.File.Delete(filePath);
                         }
 
-                        using (FileStream fs = System.IO.File.Create(txtFileName))
+                        using (FileStream fs = System.IO.File.Create(filePath))
                         {
                             await fs.WriteAsync(bytes, 0, bytes.Length);
                         }

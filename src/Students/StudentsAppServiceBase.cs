@@ -173,8 +173,8 @@ _distributedEventBus = distributedEventBus;
                 item.StudentClasses = ObjectMapper.Map<List<StudentClass>, List<StudentClassDto>>(studentClasses);
                 foreach (var studentClass in item.StudentClasses)
                 {
-                    var class_ = await _classRepository.GetAsync(studentClass.ClassId);
-                    studentClass.ClassName = class_.DisplayName;
+                    var classItem = await _classRepository.GetAsync(studentClass.ClassId);
+                    studentClass.ClassName = classItem.DisplayName;
                 }
 
                 if (item.Student.DormitoryRoomId != null && item.Student.BunkId != null)
@@ -205,7 +205,7 @@ _distributedEventBus = distributedEventBus;
                 {
                     if (item.Student.AppUserId != null)
                     {
-                        var query = (await _leaveRepository.GetQueryableAsync()).Where(x => x.ApplicantId == item.Student.AppUserId && (int)x.LeaveState <= 15); // 未发起和已审核且未销假的见面
+                        var query = (await _leaveRepository.GetQueryableAsync()).Where(x => x.ApplicantId == item.Student.AppUserId && x.LeaveState <= LeaveStatus.Overdue); // 未发起和已审核且未销假的见面
                         query = query.OrderByDescending(x=>x.CreationTime);
                         var leave = await AsyncExecuter.FirstOrDefaultAsync(query);
                         if (leave != null)
@@ -216,7 +216,7 @@ _distributedEventBus = distributedEventBus;
                     }
                 }
 
-                if ((int)item.Student.State >= (int)StudentStatus.UnCheckOut)
+                if (item.Student.State >= StudentStatus.UnCheckOut)
                 {
                     var query = (await _leaveSchoolRepository.GetQueryableAsync()).Where(x => x.StudentId == item.Student.Id);
                     query = query.OrderByDescending(x => x.CreationTime);
@@ -244,8 +244,8 @@ _distributedEventBus = distributedEventBus;
         
             if (result.Student.AppUserId != null)
             {
-                var si = await _appUserRepository.GetAsync(result.Student.AppUserId.Value);
-                result.AppUser = ObjectMapper.Map<IdentityUser, IdentityUserDto>(si);
+                var appUser = await _appUserRepository.GetAsync(result.Student.AppUserId.Value);
+                result.AppUser = ObjectMapper.Map<IdentityUser, IdentityUserDto>(appUser);
             }
 
             return result;
@@ -395,11 +395,11 @@ _distributedEventBus = distributedEventBus;
             var student = ObjectMapper.Map<StudentCreateDto, Student>(input);
             if (input.AppUserId != null)
             {
-                var studentUserId = await _studentRepository.FirstOrDefaultAsync(x => x.AppUserId == input.AppUserId);
-                if (studentUserId != null)
+                var boundStudent = await _studentRepository.FirstOrDefaultAsync(x => x.AppUserId == input.AppUserId);
+                if (boundStudent != null)
                 {
-                    studentUserId.AppUserId = null;
-                    await _studentRepository.UpdateAsync(studentUserId);
+                    boundStudent.AppUserId = null;
+                    await _studentRepository.UpdateAsync(boundStudent);
                     await CurrentUnitOfWork.SaveChangesAsync();
                 }
 
@@ -527,13 +527,13 @@ _distributedEventBus = distributedEventBus;
 
                 // 激活延迟设置
                 var activationDelay = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.ActivationDelay, defaultValue: 0);
-                var activationDelayPeriodToHours = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.ActivationDelayPeriodId, defaultValue: 0);
+                var activationDelayPeriodId = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.ActivationDelayPeriodId, defaultValue: 0);
 
                 DateTime? activationDelayDate = null;
                 if (activationDelay > 0)
                 {
                     // 转换为小时数进行计算
-                    var activationDelayHours = ((RewardPointsActivatingDelayPeriod)activationDelayPeriodToHours).ToHours(activationDelay);
+                    var activationDelayHours = ((RewardPointsActivatingDelayPeriod)activationDelayPeriodId).ToHours(activationDelay);
                     activationDelayDate = Clock.Now.AddHours(activationDelayHours);
                 }
 
@@ -678,11 +678,11 @@ _distributedEventBus = distributedEventBus;
                 (await UserManager.UpdateAsync(user)).CheckErrors();
 
                 //需要先去掉旧的关联
-                var delstudentUserId = await _studentRepository.FirstOrDefaultAsync(x => x.AppUserId == studentUser.Id);
-                if (delstudentUserId != null)
+                var boundStudent = await _studentRepository.FirstOrDefaultAsync(x => x.AppUserId == studentUser.Id);
+                if (boundStudent != null)
                 {
-                    delstudentUserId.AppUserId = null;
-                    await _studentRepository.UpdateAsync(delstudentUserId);
+                    boundStudent.AppUserId = null;
+                    await _studentRepository.UpdateAsync(boundStudent);
                     await CurrentUnitOfWork.SaveChangesAsync();
                 }
             
@@ -750,14 +750,14 @@ _distributedEventBus = distributedEventBus;
 
                     // 激活延迟设置
                     var activationDelay = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.ActivationDelay, defaultValue: 0);
-                    var activationDelayPeriodToHours = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.ActivationDelayPeriodId, defaultValue: 0);
+                    var activationDelayPeriodId = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.ActivationDelayPeriodId, defaultValue: 0);
 
                  
                     DateTime? activationDelayDate = null;
                     if (activationDelay > 0)
                     {
                         // 转换为小时数进行计算
-                        var activationDelayHours = ((RewardPointsActivatingDelayPeriod)activationDelayPeriodToHours).ToHours(activationDelay);
+                        var activationDelayHours = ((RewardPointsActivatingDelayPeriod)activationDelayPeriodId).ToHours(activationDelay);
                         activationDelayDate = Clock.Now.AddHours(activationDelayHours);
                     }
 
@@ -908,15 +908,15 @@ _distributedEventBus = distributedEventBus;
             await _attachmentRepository.InsertManyAsync(attachments, autoSave: true);
 
             // 返回创建的附件信息
-          var input2 = new GetAttachmentsInput
+            var getInput = new GetAttachmentsInput
             {
                 EntityId = input.EntityId,
                 EntityType = "Student"
             };
             var attachmentsReturn = await _attachmentRepository.GetListAsync(
-             input2.FilterText, input2.Name, input2.Description, input2.EntityType,
-             input2.EntityId, input2.Group, input2.FileId, input2.MimeType,
-             input2.DisplayOrderMin, input2.DisplayOrderMax);
+             getInput.FilterText, getInput.Name, getInput.Description, getInput.EntityType,
+             getInput.EntityId, getInput.Group, getInput.FileId, getInput.MimeType,
+             getInput.DisplayOrderMin, getInput.DisplayOrderMax);
 
             return ObjectMapper.Map<List<Attachment>, List<AttachmentDto>>(attachmentsReturn);
         }

@@ -45,7 +45,7 @@ public class StudentExcelExporter : EpPlusExcelExporterBase, IStudentExcelExport
                 roomName = bunk.Room.Name;
             }
 
-            //StudentClasss
+            //StudentClasses
             string studentClassesString = string.Empty;
             // Joins class names with commas, e.g. "A", "B" becomes "A,B"; the trailing comma is
             // trimmed only when something was appended.
