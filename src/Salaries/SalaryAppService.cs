@@ -191,9 +191,8 @@ public class SalaryAppService : SchoolAppService, ISalaryAppService
 
     public virtual async Task<SalaryWithNavigationPropertiesDto> GetWithNavigationPropertiesAsync(Guid id)
     {
-        var objectMapper = ObjectMapper;
         var salaryWithNavigationProperties = await _salaryRepository.GetWithNavigationPropertiesAsync(id);
-        var salaryWithNavigationPropertiesDto = objectMapper.Map<SalaryWithNavigationProperties, SalaryWithNavigationPropertiesDto>(salaryWithNavigationProperties);
+        var salaryWithNavigationPropertiesDto = ObjectMapper.Map<SalaryWithNavigationProperties, SalaryWithNavigationPropertiesDto>(salaryWithNavigationProperties);
 
         if (salaryWithNavigationPropertiesDto.Salary.PaymentMethodId != null)
         {

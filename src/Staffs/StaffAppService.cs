@@ -121,13 +121,13 @@ public class StaffAppService : ApplicationService, IStaffAppService
         // touched.
         if (input.FileIds.Count > 0)
         {
-            var input2 = new AttachmentCreateBulkDto
+            var createInput = new AttachmentCreateBulkDto
             {
                 EntityId = staff.Id,
                 EntityType = "Staff",
                 FileIds = input.FileIds,
             };
-            await CreateAttachmentsAsync(input2);
+            await CreateAttachmentsAsync(createInput);
         }
         return ObjectMapper.Map<Staff, StaffDto>(staff);
     }
@@ -143,13 +143,13 @@ public class StaffAppService : ApplicationService, IStaffAppService
         // here.
         if (input.FileIds.Count > 0)
         {
-            var input2 = new AttachmentCreateBulkDto
+            var createInput = new AttachmentCreateBulkDto
             {
                 EntityId = staff.Id,
                 EntityType = "Staff",
                 FileIds = input.FileIds,
             };
-            await CreateAttachmentsAsync(input2);
+            await CreateAttachmentsAsync(createInput);
         }
         return ObjectMapper.Map<Staff, StaffDto>(staff);
     }
@@ -184,18 +184,18 @@ public class StaffAppService : ApplicationService, IStaffAppService
 
         // This returns every attachment of this staff member, including ones from earlier calls,
         // not just the ones inserted above.
-        var input2 = new GetAttachmentsInput { EntityId = input.EntityId, EntityType = "Staff" };
+        var getInput = new GetAttachmentsInput { EntityId = input.EntityId, EntityType = "Staff" };
         var result = await _attachmentRepository.GetListAsync(
-            input2.FilterText,
-            input2.Name,
-            input2.Description,
-            input2.EntityType,
-            input2.EntityId,
-            input2.Group,
-            input2.FileId,
-            input2.MimeType,
-            input2.DisplayOrderMin,
-            input2.DisplayOrderMax,
+            getInput.FilterText,
+            getInput.Name,
+            getInput.Description,
+            getInput.EntityType,
+            getInput.EntityId,
+            getInput.Group,
+            getInput.FileId,
+            getInput.MimeType,
+            getInput.DisplayOrderMin,
+            getInput.DisplayOrderMax,
             null,
             int.MaxValue,
             0);

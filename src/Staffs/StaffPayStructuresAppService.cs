@@ -417,12 +417,12 @@ namespace Zaltavan.School.Staffs
                 if (staffAnnualCost != null)
                 {
                     var paidPayStaffPayStructuresTotalCurrentCost = staffPayStructures.Where(x => x.IsPaid == true).Sum(x => x.CurrentCost);
-                    var notPendingRelocatePayStaffPayStructuresTotalCurrentCost = staffPayStructures.Where(x => x.IsPaid == false && x.LockCurrentCost == true).Sum(x => x.CurrentCost);
+                    var notPendingReallocatePayStaffPayStructuresTotalCurrentCost = staffPayStructures.Where(x => x.IsPaid == false && x.LockCurrentCost == true).Sum(x => x.CurrentCost);
                     // The budget left to spread equals the annual estimate minus the cost of paid
                     // entries and minus unpaid entries whose cost is locked. Example: estimate
                     // 12000, paid 5000, locked 1000 leaves 6000. Over 3 unlocked unpaid entries
                     // that is 2000 each.
-                    reallocatePendingPayCost = staffAnnualCost.EstimatedCost - paidPayStaffPayStructuresTotalCurrentCost - notPendingRelocatePayStaffPayStructuresTotalCurrentCost;
+                    reallocatePendingPayCost = staffAnnualCost.EstimatedCost - paidPayStaffPayStructuresTotalCurrentCost - notPendingReallocatePayStaffPayStructuresTotalCurrentCost;
                     // Skipped when nothing is left to spread, which also avoids a division by zero
                     // when no unlocked unpaid entry exists. A negative remainder is still spread,
                     // so entries can receive negative costs.
