@@ -91,8 +91,8 @@ namespace Zaltavan.School.Bunks
 
         public virtual async Task<BunkDto> GetAsync(Guid id)
         {
-            var room = await _bunkRepository.GetAsync(id);
-            return ObjectMapper.Map<Bunk, BunkDto>(room);
+            var bunk = await _bunkRepository.GetAsync(id);
+            return ObjectMapper.Map<Bunk, BunkDto>(bunk);
         }
 
         public virtual async Task<PagedResultDto<LookupDto<Guid>>> GetRoomLookupAsync(LookupRequestDto input)
@@ -169,7 +169,7 @@ namespace Zaltavan.School.Bunks
             // Any assigned user makes a new bunk Occupied, whatever state the input carried.
             if (input.UserId.HasValue)
             {
-                bunk.State = Zaltavan.School.Rooms.BunkStatus.Occupied;
+                bunk.State = BunkStatus.Occupied;
             }
 
             bunk.TenantId = CurrentTenant.Id;

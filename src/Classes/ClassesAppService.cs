@@ -119,12 +119,12 @@ namespace Zaltavan.School.Classes
         public virtual async Task<ClassDto> UpdateAsync(Guid id, ClassUpdateDto input)
         {
 
-            var _class = await _classRepository.GetAsync(id);
+            var @class = await _classRepository.GetAsync(id);
             // Maps onto the loaded entity in place, so fields missing from ClassUpdateDto keep
             // their stored values.
-            ObjectMapper.Map(input, _class);
-            _class = await _classRepository.UpdateAsync(_class);
-            return ObjectMapper.Map<Class, ClassDto>(_class);
+            ObjectMapper.Map(input, @class);
+            @class = await _classRepository.UpdateAsync(@class);
+            return ObjectMapper.Map<Class, ClassDto>(@class);
         }
 
     }

@@ -61,7 +61,7 @@ public class ReferralAppService : ApplicationService, IReferralAppService
         {
             // This is one settlement lookup per row, run one after another. The page size sets how
             // many calls are made.
-            item.CumulativeSettlementAmount = await _referralSettlementManager .GetReferralCumulativeSettlementAmountAsync(CurrentTenant.Id, item.Referral.Id);
+            item.CumulativeSettlementAmount = await _referralSettlementManager.GetReferralCumulativeSettlementAmountAsync(CurrentTenant.Id, item.Referral.Id);
             // Point is a percentage of BasicAmount. For example, BasicAmount 2000 with Point 15
             // gives 2000 * 0.15 = 300. Point is divided as a double and then cast to decimal, so
             // the factor can carry binary rounding.
@@ -95,7 +95,7 @@ public class ReferralAppService : ApplicationService, IReferralAppService
 
         foreach (var item in dtos)
         {
-            item.CumulativeSettlementAmount = await _referralSettlementManager .GetReferralCumulativeSettlementAmountAsync(CurrentTenant.Id, item.Referral.Id);
+            item.CumulativeSettlementAmount = await _referralSettlementManager.GetReferralCumulativeSettlementAmountAsync(CurrentTenant.Id, item.Referral.Id);
             // This uses the same percentage rule as GetListAsync. Both places must be kept in
             // step.
             item.MaximumSettlementAmount = item.Referral.BasicAmount*(decimal)(item.Referral.Point/100d);
@@ -114,13 +114,13 @@ public class ReferralAppService : ApplicationService, IReferralAppService
     {
         // Loads the referral with its navigation data, then fills in the user and the two
         // settlement amounts the same way the list does.
-        var query = await _referralRepository.GetWithNavigationPropertiesAsync(id);
+        var item = await _referralRepository.GetWithNavigationPropertiesAsync(id);
 
-        query.AppUser = await _appUserRepository.FirstOrDefaultAsync(e => e.Id == query.Referral.AppUserId);
+        item.AppUser = await _appUserRepository.FirstOrDefaultAsync(e => e.Id == item.Referral.AppUserId);
 
-        var result = ObjectMapper.Map<ReferralWithNavigationProperties, ReferralWithNavigationPropertiesDto>(query);
-        result.CumulativeSettlementAmount = await _referralSettlementManager .GetReferralCumulativeSettlementAmountAsync(CurrentTenant.Id, query.Referral.Id);
-        result.MaximumSettlementAmount = query.Referral.BasicAmount*(decimal)(query.Referral.Point/100d);
+        var result = ObjectMapper.Map<ReferralWithNavigationProperties, ReferralWithNavigationPropertiesDto>(item);
+        result.CumulativeSettlementAmount = await _referralSettlementManager.GetReferralCumulativeSettlementAmountAsync(CurrentTenant.Id, item.Referral.Id);
+        result.MaximumSettlementAmount = item.Referral.BasicAmount*(decimal)(item.Referral.Point/100d);
 
         return result;
     }
@@ -171,13 +171,12 @@ public class ReferralAppService : ApplicationService, IReferralAppService
 
     public virtual async Task<PagedResultDto<LookupDto<Guid>>> GetReferralCategoryLookupAsync(ReferralCategoryLookupRequestDto input)
     {
-        // The type filter compares both sides as nullable ints, and it is skipped when no
-        // ReferralType is given.
+        // The type filter is skipped when no ReferralType is given.
         var query = (await _referralCategoryRepository.GetQueryableAsync()) 
             .WhereIf(!string.IsNullOrWhiteSpace(input.Filter),
                 x => x.Name != null && x.Name.Contains(input.Filter))
             .WhereIf(input.ReferralType != null,
-                x => (int?)x.ReferralType == (int?)input.ReferralType);
+                x => x.ReferralType == input.ReferralType);
 
         var lookupData = await query.PageBy(input.SkipCount, input.MaxResultCount).ToDynamicListAsync<ReferralCategory>();
         var totalCount = query.Count();

@@ -29,7 +29,7 @@ public class SenseLinkAppService : SchoolAppService, ISenseLinkAppService
     {
         _httpClient = httpClient;
         // The request paths below are relative, so they resolve against this base address.
-        // Mended: an address configured for the client (SenseLink:BaseAddress) wins; the constant stays the default.
+        // An address configured for the client (SenseLink:BaseAddress) wins; the constant stays the default.
         _httpClient.BaseAddress ??= new Uri(SenseLinkUri);
     }
 
@@ -171,7 +171,7 @@ public class SenseLinkAppService : SchoolAppService, ISenseLinkAppService
     /// <param name="allowZero">是否允许为0</param>
     /// <returns></returns>
     /// <exception cref="ArgumentException">时间戳如果为0的话，是1970-01-01 08:00:00转换的，这是不正常的。</exception>
-    private DateTime TimestampToLocalTimeTime(long unix, bool allowZero = false)
+    private DateTime TimestampToLocalTime(long unix, bool allowZero = false)
     {
         // 是否允许为0（默认为不允许0）
         if (!allowZero && unix <= 0L) throw new ArgumentException("时间戳值为 0 。", nameof(unix));
@@ -186,7 +186,7 @@ public class SenseLinkAppService : SchoolAppService, ISenseLinkAppService
     /// </summary>
     /// <param name="unix">时间戳。</param>
     /// <returns></returns>
-    private DateTime TimestampToLocalTimeTime(long unix)
+    private DateTime TimestampToLocalTime(long unix)
     {
         // A call with a single argument binds to this overload, not the one with the optional
         // flag, so zero and negative values are accepted here.
