@@ -17,17 +17,17 @@ public class ReferralCategoriesTests(SchoolApiFactory factory)
     public async Task Referral_categories_are_created_listed_with_filters_updated_and_deleted()
     {
         var client = factory.Client();
-        var friend = await (await client.PostAsJsonAsync(Url, new ReferralCategoryCreateDto { Name = "rc-friend", Code = "RCF", ReferralType = (ReferralType)1, IsActive = true })).Content.ReadFromJsonAsync<ReferralCategoryDto>();
-        await client.PostAsJsonAsync(Url, new ReferralCategoryCreateDto { Name = "rc-staff", Code = "RCS", ReferralType = (ReferralType)2, IsActive = true });
-        await client.PostAsJsonAsync(Url, new ReferralCategoryCreateDto { Name = "rc-old", Code = "RCO", ReferralType = (ReferralType)1 });
+        var friend = await (await client.PostAsJsonAsync(Url, new ReferralCategoryCreateDto { Name = "rc-friend", Code = "RCF", ReferralType = ReferralType.Staff, IsActive = true })).Content.ReadFromJsonAsync<ReferralCategoryDto>();
+        await client.PostAsJsonAsync(Url, new ReferralCategoryCreateDto { Name = "rc-staff", Code = "RCS", ReferralType = ReferralType.Agent, IsActive = true });
+        await client.PostAsJsonAsync(Url, new ReferralCategoryCreateDto { Name = "rc-old", Code = "RCO", ReferralType = ReferralType.Staff });
 
         Assert.Equal(2, (await client.GetFromJsonAsync<PagedResultDto<ReferralCategoryDto>>($"{Url}?filterText=RC&isActive=true")).TotalCount);
         var page = await client.GetFromJsonAsync<PagedResultDto<ReferralCategoryDto>>($"{Url}?name=rc-&code=RC&sorting=Code desc&skipCount=1");
         Assert.Equal(new[] { "RCO", "RCF" }, page.Items.Select(x => x.Code));
 
-        await client.PutAsJsonAsync($"{Url}/{friend.Id}", new ReferralCategoryUpdateDto { Name = "rc-friend", Alias = "pal", Code = "RCF", ReferralType = (ReferralType)2, IsActive = true });
+        await client.PutAsJsonAsync($"{Url}/{friend.Id}", new ReferralCategoryUpdateDto { Name = "rc-friend", Alias = "pal", Code = "RCF", ReferralType = ReferralType.Agent, IsActive = true });
         var got = await client.GetFromJsonAsync<ReferralCategoryDto>($"{Url}/{friend.Id}");
-        Assert.Equal(("pal", 2), (got.Alias, (int)got.ReferralType));
+        Assert.Equal(("pal", ReferralType.Agent), (got.Alias, got.ReferralType));
         await client.DeleteAsync($"{Url}/{friend.Id}");
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"{Url}/{friend.Id}")).StatusCode);
     }

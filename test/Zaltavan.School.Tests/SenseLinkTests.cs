@@ -32,11 +32,11 @@ public class SenseLinkTests(SchoolApiFactory factory)
 
         Assert.Equal("11,12", Ids(Data(await senseLink.GetUsersAsync(new GetUsersInput { Type = 1 }))));
         Assert.Equal("12", Ids(Data(await senseLink.GetUsersAsync(new GetUsersInput { Name = "bob", JobNumber = "J12" }))));
-        Assert.Equal("", Ids(Data(await senseLink.GetUsersAsync(new GetUsersInput { Id = 11, Type = 5 }))));
+        Assert.Equal("", Ids(Data(await senseLink.GetUsersAsync(new GetUsersInput { Id = 11, Type = SenseLinkStub.BlacklistType }))));
 
         var moved = Data(await senseLink.MoveInBlackAsync(new MoveInBlackInput { UserId = 12, GroupIds = [2] }));
-        Assert.Equal((12, 5), (moved.GetProperty("id").GetInt64(), moved.GetProperty("type").GetInt32()));
-        Assert.Equal("12", Ids(Data(await senseLink.GetUsersAsync(new GetUsersInput { Type = 5 }))));
+        Assert.Equal((12, SenseLinkStub.BlacklistType), (moved.GetProperty("id").GetInt64(), moved.GetProperty("type").GetInt32()));
+        Assert.Equal("12", Ids(Data(await senseLink.GetUsersAsync(new GetUsersInput { Type = SenseLinkStub.BlacklistType }))));
         Assert.Null(await senseLink.MoveInBlackAsync(new MoveInBlackInput { UserId = 99, GroupIds = [2] }));
 
         var black = Data(await senseLink.GetGroupsAsync(new GetGroupsInput { Type = 5, DeviceId = 70 }));
