@@ -146,7 +146,7 @@ public class RewardPointsHistoryAppService : ApplicationService, IRewardPointsHi
             // The entry is written through the manager with a used amount of zero and the computed
             // dates, not from the mapped entity, which is never inserted here.
             await _rewardPointsManager.AddRewardPointsHistoryEntryAsync(rewardPointsHistory.TenantId,
-                rewardPointsHistory.AppUserId!.Value, rewardPointsHistory.Points, rewardPointsHistory.Message,
+                rewardPointsHistory.AppUserId.Value, rewardPointsHistory.Points, rewardPointsHistory.Message,
                 decimal.Zero, rewardPointsHistory.RewardPointType, activatingDate,
                 pointsValidDate);
         }

@@ -157,6 +157,6 @@ public class PayStructureAppService : ApplicationService, IPayStructureAppServic
                 newPayStructure.PayStructurePayUnits.Add(newPsPayUnit);
             }
         }
-        await CurrentUnitOfWork!.SaveChangesAsync();
+        await CurrentUnitOfWork.SaveChangesAsync();
     }
 }

@@ -640,7 +640,7 @@ namespace Zaltavan.School.Students
                     await _studentClassHistoryRepository.InsertAsync(studentClassHistory, autoSave: true);
                 }
 
-                var isRewardPointsEnabled = await SettingProvider!.GetAsync(SchoolSettings.RewardPoints.Enabled, false);
+                var isRewardPointsEnabled = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.Enabled, false);
                 var pointsForRegistration = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.PointsForRegistration, 0);
                 var registrationPointsValidity = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.RegistrationPointsValidity, 0);
 
@@ -838,7 +838,7 @@ namespace Zaltavan.School.Students
 
                 if (input.AppUserId == null && input.IsReCreateUser)
                 {
-                    var isRewardPointsEnabled = await SettingProvider!.GetAsync(SchoolSettings.RewardPoints.Enabled, false);
+                    var isRewardPointsEnabled = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.Enabled, false);
                     var pointsForRegistration = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.PointsForRegistration, 0);
                     var registrationPointsValidity = await SettingProvider.GetAsync(SchoolSettings.RewardPoints.RegistrationPointsValidity, 0);
 
